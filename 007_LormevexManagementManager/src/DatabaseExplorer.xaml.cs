@@ -1,0 +1,55 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace Lormevex.Management.Manager {
+    /// <summary>
+    /// Interaction logic for DatabaseExplorer.xaml
+    /// </summary>
+    public partial class DatabaseExplorer : UserControl {
+        /// <summary>
+        /// Creating the view model here also loads the registered domain list from options.
+        /// </summary>
+        public DatabaseExplorer() {
+            // Initialiser xaml.
+            InitializeComponent();
+
+            // Create view model.
+            ViewModel = new DatabaseExplorerVM();
+
+            // Focus our tree view.
+            tvNodes.Focus();
+        }
+
+        #region ViewModel
+
+        /// <summary>
+        /// Get or set our ViewModel.
+        /// </summary>
+        internal DatabaseExplorerVM ViewModel {
+            // Returns null if the DataContext was replaced by something other than a
+            // DatabaseExplorerVM.
+            get { return (this.DataContext as DatabaseExplorerVM); }
+            set { this.DataContext = value; }
+        }
+
+        #endregion
+
+        #region Handle key down
+
+        /// <summary>
+        /// Handle key down on the selected node.
+        /// </summary>
+        void HandleNodeKeyDown(object sender, KeyEventArgs e) {
+            // Make sure we have a selected item.
+            if (ViewModel.SelectedNode != null) {
+                // Keys are handled on PreviewKeyDown of the whole control and forwarded to the
+                // selected node, not to the one under focus.
+                ViewModel.SelectedNode.HandleKeyPressed(e.Key);
+            }
+
+        }
+        #endregion
+
+    }
+}
