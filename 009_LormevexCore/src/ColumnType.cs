@@ -52,6 +52,10 @@ namespace Lormevex.Core
         /// <summary>
         /// Длинный текст
         /// </summary>
-        Text
+        Text,
+        /// <summary>
+        /// Интервал времени
+        /// </summary>
+        TimeSpan
     }
 }

@@ -458,9 +458,8 @@ namespace Lormevex.Core
             if (parameters.DefaultIndexes)
             {
                 table.AddIndex(parameters.IdColumnIndexId, true, table.SystemColumns.Id);
-                // This call passes IsActiveColumnId as the index id, not an index id from the
-                // parameters.
-                table.AddIndex(parameters.IsActiveColumnId, table.SystemColumns.IsActive);
+                // The is_active index takes its own index id from the parameters.
+                table.AddIndex(parameters.IsActiveColumnIndexId, table.SystemColumns.IsActive);
             }
 
             // Cached under the Table's own Name, so the lookup by name depends on that matching

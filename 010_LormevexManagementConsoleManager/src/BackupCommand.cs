@@ -41,7 +41,7 @@ namespace Lormevex.Management.ConsoleManager {
 			var values = includedComponentsParameter.Values.Select(v => v.ToLower()).ToList();
 
 			// Flags accumulate by OR, so "data" plus "users" selects both.
-			var components = DomainComponents.Empty;
+			var components = DomainComponents.None;
 			if (values.Contains("all")) {
 				components |= DomainComponents.All;
 			}
@@ -83,7 +83,7 @@ namespace Lormevex.Management.ConsoleManager {
 			}
 
 			// Null here signals the caller to report a wrong value.
-			if (components == DomainComponents.Empty) {
+			if (components == DomainComponents.None) {
 				return null;
 			}
 

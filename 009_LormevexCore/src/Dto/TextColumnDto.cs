@@ -6,6 +6,7 @@ namespace Lormevex.Core.Dto
     using System.Xml;
     using System.Xml.Schema;
 
+    using JetBrains.Annotations;
     using Lormevex.Core;
 
     /// <summary>

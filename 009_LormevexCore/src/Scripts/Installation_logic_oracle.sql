@@ -1,0 +1,1 @@
+-- Installation_logic_oracle: Oracle SQL and PL/SQL; statements are split on --go markers.

@@ -1,0 +1,1 @@
+-- Installation_logic_sqlserver: written for PostgreSQL 15, which takes SQL Server's place where none runs; statements are split on lines holding only go.

@@ -1,0 +1,1 @@
+-- Installation_schema_oracle: Oracle SQL and PL/SQL; statements are split on --go markers.

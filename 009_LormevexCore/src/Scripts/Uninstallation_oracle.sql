@@ -1,0 +1,1 @@
+-- Uninstallation_oracle: Oracle SQL and PL/SQL; statements are split on --go markers.
