@@ -100,8 +100,6 @@ namespace Lormevex.Management.ConsoleManager
 				return;
 			}
 			string connectionProviderName = context.GetParameterValue(ProviderNameParameter);
-			// A null builder is checked here, although the base helper later treats an unknown
-			// provider as an exception.
 			ConnectionStringBuilder connectionStringBuilder = ConnectionStringBuilders
 				.GetBuilder(connectionProviderName);
 			if (connectionStringBuilder == null)

@@ -158,6 +158,11 @@ namespace Lormevex.Management.ConsoleManager
 				Console.WriteLine(ex.Message);
 				return null;
 			}
+			if (connectionStringBuilder == null)
+			{
+				Console.WriteLine(Messages.NoConnectionBuilderError);
+				return null;
+			}
 
 			//Парсим строку из параметров командной строки.
 			if (context.ParameterValueIsNotEmpty(ConnectionStringParameter, ConnectionStringShortParameter))
