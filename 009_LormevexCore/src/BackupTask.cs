@@ -451,9 +451,10 @@ namespace Lormevex.Core
                                                                 // components do not include the deleted rows 
                                                                 if (!DbValue.GetBoolean(isActive) == true && !this.IncludedComponents.HasFlag(DomainComponents.DeletedRows)) return;
 
-                                                                // id & owner
+                                                                // id, owner & is active
                                                                 dto.Id = DbValue.GetGuid(idValue).GetValueOrDefault();
                                                                 dto.Owner = DbValue.GetString(ownerValue);
+                                                                dto.IsActive = DbValue.GetBoolean(isActive);
 
                                                                 // other system columns
                                                                 if ((this.IncludedComponents & DomainComponents.SystemColumns) ==
@@ -506,18 +507,18 @@ namespace Lormevex.Core
         {
             if (columnValue == null) throw new ArgumentNullException("columnValue");
 
-            // Each value is converted to text according to the column's type. The Default encoding
-            // depends on the machine's code page.
+            // Each value is converted to text according to the column's type. Bytes go as Base64,
+            // which keeps every byte and stays valid XML.
             if (columnValue.Column is BinaryColumn)
             {
-                return System.Text.Encoding.Default.GetString(DbValue.GetBinary(columnValue));
+                return Convert.ToBase64String(DbValue.GetBinary(columnValue));
             }
 
             if (columnValue.Column is DateTimeColumn)
             {
-                // A null date becomes DateTime.MinValue. The invariant culture keeps the text
-                // format the same on every machine.
-                return DbValue.GetDateTime(columnValue).GetValueOrDefault().ToString(CultureInfo.InvariantCulture);
+                // A null date becomes DateTime.MinValue. The round-trip format keeps the fraction
+                // of a second and is the same on every machine.
+                return DbValue.GetDateTime(columnValue).GetValueOrDefault().ToString("o", CultureInfo.InvariantCulture);
             }
 
             if (columnValue.Column is DecimalColumn)
@@ -542,8 +543,8 @@ namespace Lormevex.Core
                 return DbValue.GetGuid(columnValue).GetValueOrDefault().ToString();
             }
 
-            // Any other column type uses the value's own ToString.
-            return columnValue.Value.ToString();
+            // Any other column type uses the value's own ToString, in the invariant culture.
+            return Convert.ToString(columnValue.Value, CultureInfo.InvariantCulture);
         }
     }
 }

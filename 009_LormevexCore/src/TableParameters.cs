@@ -4,7 +4,7 @@ namespace Lormevex.Core
 {
     /// <summary>
     /// Ids of the ten system columns and of the default indexes of a new table; the constructor
-    /// fills each with a new id, and a restore sets the ids it read.
+    /// fills each with a new id.
     /// </summary>
     public sealed class TableParameters
     {
@@ -25,22 +25,22 @@ namespace Lormevex.Core
             DefaultIndexes = true;
         }
 
-        public Guid IdColumnId { get; set; }
-        public Guid OwnerColumnId { get; set; }
-        public Guid CreatedByColumnId { get; set; }
-        public Guid CreatedOnColumnId { get; set; }
-        public Guid UpdatedByColumnId { get; set; }
-        public Guid UpdatedOnColumnId { get; set; }
-        public Guid DeletedByColumnId { get; set; }
-        public Guid DeletedOnColumnId { get; set; }
-        public Guid IsActiveColumnId { get; set; }
-        public Guid RowVersionColumnId { get; set; }
+        public Guid IdColumnId { get; private set; }
+        public Guid OwnerColumnId { get; private set; }
+        public Guid CreatedByColumnId { get; private set; }
+        public Guid CreatedOnColumnId { get; private set; }
+        public Guid UpdatedByColumnId { get; private set; }
+        public Guid UpdatedOnColumnId { get; private set; }
+        public Guid DeletedByColumnId { get; private set; }
+        public Guid DeletedOnColumnId { get; private set; }
+        public Guid IsActiveColumnId { get; private set; }
+        public Guid RowVersionColumnId { get; private set; }
 
         /// <summary>
         /// When set, Domain.AddTable adds a unique index on id and an index on is_active.
         /// </summary>
         public bool DefaultIndexes { get; set; }
-        public Guid IdColumnIndexId { get; set; }
-        public Guid IsActiveColumnIndexId { get; set; }
+        public Guid IdColumnIndexId { get; private set; }
+        public Guid IsActiveColumnIndexId { get; private set; }
     }
 }

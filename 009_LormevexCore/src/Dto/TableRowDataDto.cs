@@ -23,6 +23,7 @@ namespace Lormevex.Core.Dto
     public const string DeletedOnAttribute = "deletedOn";
     public const string DeletedByAttribute = "deletedBy";
     public const string VersionAttribute = "version";
+    public const string IsActiveAttribute = "isActive";
     public const string OwnerAttribute = "owner";
     public const string ColumnValueTag = "column";
     public const string ColumnNameAttribute = "name";
@@ -36,6 +37,13 @@ namespace Lormevex.Core.Dto
     }
 
     public Guid? Version
+    {
+      get;
+      set;
+    }
+
+    // False for a row deleted into the recycle bin.
+    public bool? IsActive
     {
       get;
       set;
@@ -148,6 +156,7 @@ namespace Lormevex.Core.Dto
         Id = ReadGuidAttribute(reader, IdAttribute, true).GetValueOrDefault();
         Owner = ReadStringAttribute(reader, OwnerAttribute);
         Version = ReadGuidAttribute(reader, VersionAttribute);
+        IsActive = ReadBoolAttribute(reader, IsActiveAttribute);
         CreatedBy = ReadStringAttribute(reader, CreatedByAttribute);
         CreatedOn = ReadDateTimeAttribute(reader, CreatedOnAttribute);
         UpdatedBy = ReadStringAttribute(reader, UpdatedByAttribute);
@@ -216,9 +225,13 @@ namespace Lormevex.Core.Dto
       {
         writer.WriteAttributeString(VersionAttribute, Version.ToString());
       }
+      if (IsActive != null)
+      {
+        writer.WriteAttributeString(IsActiveAttribute, IsActive.Value.ToString(CultureInfo.InvariantCulture));
+      }
       if (CreatedOn != null)
       {
-        writer.WriteAttributeString(CreatedOnAttribute, CreatedOn.Value.ToString(CultureInfo.InvariantCulture));
+        writer.WriteAttributeString(CreatedOnAttribute, CreatedOn.Value.ToString("o", CultureInfo.InvariantCulture));
       }
       if (!string.IsNullOrEmpty(CreatedBy))
       {
@@ -226,7 +239,7 @@ namespace Lormevex.Core.Dto
       }
       if (UpdatedOn != null)
       {
-        writer.WriteAttributeString(UpdatedOnAttribute, UpdatedOn.Value.ToString(CultureInfo.InvariantCulture));
+        writer.WriteAttributeString(UpdatedOnAttribute, UpdatedOn.Value.ToString("o", CultureInfo.InvariantCulture));
       }
       if (!string.IsNullOrEmpty(UpdatedBy))
       {
@@ -234,7 +247,7 @@ namespace Lormevex.Core.Dto
       }
       if (DeletedOn != null)
       {
-        writer.WriteAttributeString(DeletedOnAttribute, DeletedOn.Value.ToString(CultureInfo.InvariantCulture));
+        writer.WriteAttributeString(DeletedOnAttribute, DeletedOn.Value.ToString("o", CultureInfo.InvariantCulture));
       }
       if (!string.IsNullOrEmpty(DeletedBy))
       {
