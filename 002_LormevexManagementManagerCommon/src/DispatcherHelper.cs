@@ -1,5 +1,7 @@
 namespace Lormevex.Management.Manager.Common
 {
+    using System;
+    using System.Windows;
     using System.Windows.Threading;
 
     public class DispatcherHelper
@@ -28,6 +30,15 @@ namespace Lormevex.Management.Manager.Common
             {
                 exitOperation.Abort();
             }
+        }
+
+        /// <summary>
+        /// Runs the action on the application's UI thread and waits for it; worker threads use it
+        /// to touch the UI.
+        /// </summary>
+        public static void RunOnDispatcher(Action action)
+        {
+            Application.Current.Dispatcher.Invoke(action);
         }
 
         private static object ExitFrame(object state)

@@ -21,10 +21,9 @@ namespace Lormevex.Management.Manager.Common
         /// </summary>
         /// <param name="e">An <see cref="Exception"/> to display.</param>
         /// <param name="domain">A <see cref="Domain"/> in which the exception was occured.</param>
-        /// <param name="errorType">An <see cref="ErrorTypes"/> to display.</param>
-        public static void DisplayErrorMessage(Exception e, Domain domain, ErrorTypes errorType)
+        /// <param name="errorType">An <see cref="ErrorTypes"/> to display; a database error when left out.</param>
+        public static void DisplayErrorMessage(Exception e, Domain domain, ErrorTypes errorType = ErrorTypes.DbAccess)
         {
-            // An ErrorTypes value outside the three cases leaves the title empty.
             var errorTitle = string.Empty;
             switch (errorType)
             {
@@ -36,6 +35,15 @@ namespace Lormevex.Management.Manager.Common
                     break;
                 case ErrorTypes.FileAccess:
                     errorTitle = "File Access Error";
+                    break;
+                case ErrorTypes.Database:
+                    errorTitle = "Database Error";
+                    break;
+                case ErrorTypes.DeleteItems:
+                    errorTitle = "Delete Error";
+                    break;
+                case ErrorTypes.BackupError:
+                    errorTitle = "Backup Error";
                     break;
             }
 
@@ -88,7 +96,8 @@ namespace Lormevex.Management.Manager.Common
         /// </summary>
         /// <param name="action">An <see cref="Action"/> to execute.</param>
         /// <param name="domain">A <see cref="Domain"/> in which the exception was occured.</param>
-        public static void TryExecuteDbAction(Action action, Domain domain)
+        /// <param name="errorType">The <see cref="ErrorTypes"/> an error is shown as; a database access error when left out.</param>
+        public static void TryExecuteDbAction(Action action, Domain domain, ErrorTypes errorType = ErrorTypes.DbAccess)
         {
             // The action is checked before the try block, so a null action throws instead of
             // showing a dialog.
@@ -103,19 +112,19 @@ namespace Lormevex.Management.Manager.Common
             }
             catch (ArgumentException e)
             {
-                DisplayErrorMessage(e, domain, ErrorTypes.DbAccess);
+                DisplayErrorMessage(e, domain, errorType);
             }
             catch (FormatException e)
             {
-                DisplayErrorMessage(e, domain, ErrorTypes.DbAccess);
+                DisplayErrorMessage(e, domain, errorType);
             }
             catch (DbException e)
             {
-                DisplayErrorMessage(e, domain, ErrorTypes.DbAccess);
+                DisplayErrorMessage(e, domain, errorType);
             }
             catch (XmlException e)
             {
-                DisplayErrorMessage(e, domain, ErrorTypes.DbAccess);
+                DisplayErrorMessage(e, domain, errorType);
             }
         }
 

@@ -30,7 +30,6 @@ namespace Lormevex.Management.Manager.Common
 
             // builds an error type string
             var eType = string.Empty;
-            // An ErrorTypes value outside the three cases leaves the errorType element empty.
             switch (errorType)
             {
                 case ErrorTypes.Critical:
@@ -41,6 +40,9 @@ namespace Lormevex.Management.Manager.Common
                     break;
                 case ErrorTypes.FileAccess:
                     eType = "FileAccess";
+                    break;
+                default:
+                    eType = errorType.ToString();
                     break;
             }
 

@@ -7,7 +7,7 @@ namespace Lormevex.Management.Manager.Common
     /// <summary>
     /// Interaction logic for ErrorWindow.xaml
     /// </summary>
-    internal partial class ErrorWindow
+    internal partial class ErrorWindow : IErrorWindow
     {
         #region Private fields
 
@@ -23,6 +23,15 @@ namespace Lormevex.Management.Manager.Common
         /// Gets the path to the current error indcating image.
         /// </summary>
         public string LogoImageSource { get; private set; }
+
+        /// <summary>
+        /// Gets or sets the message the window shows.
+        /// </summary>
+        public string ErrorMessage
+        {
+            get { return tErrorMessage.Text; }
+            set { tErrorMessage.Text = value; }
+        }
 
         #endregion
 
@@ -51,6 +60,19 @@ namespace Lormevex.Management.Manager.Common
             // A null exception would fail here with a NullReferenceException; the report builder
             // also rejects null.
             tErrorMessage.Text = e.Message;
+        }
+
+        #endregion
+
+        #region Public methods
+
+        /// <summary>
+        /// Shows the window modally over the owner; true when it was closed with a result of true.
+        /// </summary>
+        public bool ShowDialogWindow(Window owner)
+        {
+            Owner = owner;
+            return ShowDialog() == true;
         }
 
         #endregion

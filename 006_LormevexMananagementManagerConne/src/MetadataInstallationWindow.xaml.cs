@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Data.Common;
 using Lormevex.Core;
+using Lormevex.Management.Manager.Common;
 
 namespace Lormevex.Mananagement.Manager.ConnectionComponent
     {
