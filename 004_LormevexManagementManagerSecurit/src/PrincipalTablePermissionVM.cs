@@ -38,19 +38,19 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                     case Core.AccessLevel.All:
                         return "pack://application:,,,/Lormevex.Management.Manager.SecurityAdminModule;component/Images/full_permission.png";
 
-                    case Core.AccessLevel.SelfAndRelatedUnits:
+                    case Core.AccessLevel.ChildAndParentUnits:
                         return "pack://application:,,,/Lormevex.Management.Manager.SecurityAdminModule;component/Images/up_down_permission.png";
 
                     case Core.AccessLevel.ChildUnits:
                         return "pack://application:,,,/Lormevex.Management.Manager.SecurityAdminModule;component/Images/down_unit_permission.png";
 
-                    case Core.AccessLevel.Self:
+                    case Core.AccessLevel.Own:
                         return "pack://application:,,,/Lormevex.Management.Manager.SecurityAdminModule;component/Images/user.png";
 
                     case Core.AccessLevel.ParentUnits:
                         return "pack://application:,,,/Lormevex.Management.Manager.SecurityAdminModule;component/Images/up_unit_permission.png";
 
-                    case Core.AccessLevel.SelfUnit:
+                    case Core.AccessLevel.Unit:
                         return "pack://application:,,,/Lormevex.Management.Manager.SecurityAdminModule;component/Images/unit_permission.png";
                 }
 
@@ -92,19 +92,19 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                     case Core.AccessLevel.All:
                         return string.Format("{0} all rows permission", action);
 
-                    case Core.AccessLevel.SelfAndRelatedUnits:
+                    case Core.AccessLevel.ChildAndParentUnits:
                         return string.Format("{0} own, child and parent unit rows permission", action);
 
                     case Core.AccessLevel.ChildUnits:
                         return string.Format("{0} child unit rows permission", action);
 
-                    case Core.AccessLevel.Self:
+                    case Core.AccessLevel.Own:
                         return string.Format("{0} own rows permission", action);
 
                     case Core.AccessLevel.ParentUnits:
                         return string.Format("{0} parent unit rows permission", action);
 
-                    case Core.AccessLevel.SelfUnit:
+                    case Core.AccessLevel.Unit:
                         return string.Format("{0} own unit rows permission", action);
                 }
 
@@ -127,19 +127,19 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                     case Core.AccessLevel.All:
                         return "All rows";
 
-                    case Core.AccessLevel.SelfAndRelatedUnits:
+                    case Core.AccessLevel.ChildAndParentUnits:
                         return "Child and parent units";
 
                     case Core.AccessLevel.ChildUnits:
                         return "Child units";
 
-                    case Core.AccessLevel.Self:
+                    case Core.AccessLevel.Own:
                         return "Own rows";
 
                     case Core.AccessLevel.ParentUnits:
                         return "Parent units";
 
-                    case Core.AccessLevel.SelfUnit:
+                    case Core.AccessLevel.Unit:
                         return "Unit rows";
                 }
 

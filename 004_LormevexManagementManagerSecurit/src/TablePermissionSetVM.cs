@@ -80,14 +80,14 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                                  ? new PrincipalTablePermissionVM(DataAction.Select, null)
                                  : SelectPermission;
 
-                // The "== null" test adds nothing, since a null level already differs from Self;
-                // the slot yields the current instance only when the level is exactly Self.
-                yield return (SelectPermission.AccessLevel != Core.AccessLevel.Self || SelectPermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.Self)
+                // The "== null" test adds nothing, since a null level already differs from Own;
+                // the slot yields the current instance only when the level is exactly Own.
+                yield return (SelectPermission.AccessLevel != Core.AccessLevel.Own || SelectPermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.Own)
                                  : SelectPermission;
 
-                yield return (SelectPermission.AccessLevel != Core.AccessLevel.SelfUnit || SelectPermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.SelfUnit)
+                yield return (SelectPermission.AccessLevel != Core.AccessLevel.Unit || SelectPermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.Unit)
                                  : SelectPermission;
 
                 yield return (SelectPermission.AccessLevel != Core.AccessLevel.ChildUnits || SelectPermission.AccessLevel == null)
@@ -98,8 +98,8 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                                  ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.ParentUnits)
                                  : SelectPermission;
 
-                yield return (SelectPermission.AccessLevel != Core.AccessLevel.SelfAndRelatedUnits || SelectPermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.SelfAndRelatedUnits)
+                yield return (SelectPermission.AccessLevel != Core.AccessLevel.ChildAndParentUnits || SelectPermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Select, Core.AccessLevel.ChildAndParentUnits)
                                  : SelectPermission;
 
                 yield return (SelectPermission.AccessLevel != Core.AccessLevel.All || SelectPermission.AccessLevel == null)
@@ -134,12 +134,12 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                                  ? new PrincipalTablePermissionVM(DataAction.Update, null)
                                  : UpdatePermission;
 
-                yield return (UpdatePermission.AccessLevel != Core.AccessLevel.Self || UpdatePermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.Self)
+                yield return (UpdatePermission.AccessLevel != Core.AccessLevel.Own || UpdatePermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.Own)
                                  : UpdatePermission;
 
-                yield return (UpdatePermission.AccessLevel != Core.AccessLevel.SelfUnit || UpdatePermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.SelfUnit)
+                yield return (UpdatePermission.AccessLevel != Core.AccessLevel.Unit || UpdatePermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.Unit)
                                  : UpdatePermission;
 
                 yield return (UpdatePermission.AccessLevel != Core.AccessLevel.ChildUnits || UpdatePermission.AccessLevel == null)
@@ -150,8 +150,8 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                                  ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.ParentUnits)
                                  : UpdatePermission;
 
-                yield return (UpdatePermission.AccessLevel != Core.AccessLevel.SelfAndRelatedUnits || UpdatePermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.SelfAndRelatedUnits)
+                yield return (UpdatePermission.AccessLevel != Core.AccessLevel.ChildAndParentUnits || UpdatePermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Update, Core.AccessLevel.ChildAndParentUnits)
                                  : UpdatePermission;
 
                 yield return (UpdatePermission.AccessLevel != Core.AccessLevel.All || UpdatePermission.AccessLevel == null)
@@ -168,12 +168,12 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                                  ? new PrincipalTablePermissionVM(DataAction.Delete, null)
                                  : DeletePermission;
 
-                yield return (DeletePermission.AccessLevel != Core.AccessLevel.Self || DeletePermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.Self)
+                yield return (DeletePermission.AccessLevel != Core.AccessLevel.Own || DeletePermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.Own)
                                  : DeletePermission;
 
-                yield return (DeletePermission.AccessLevel != Core.AccessLevel.SelfUnit || DeletePermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.SelfUnit)
+                yield return (DeletePermission.AccessLevel != Core.AccessLevel.Unit || DeletePermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.Unit)
                                  : DeletePermission;
 
                 yield return (DeletePermission.AccessLevel != Core.AccessLevel.ChildUnits || DeletePermission.AccessLevel == null)
@@ -184,8 +184,8 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                                  ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.ParentUnits)
                                  : DeletePermission;
 
-                yield return (DeletePermission.AccessLevel != Core.AccessLevel.SelfAndRelatedUnits || DeletePermission.AccessLevel == null)
-                                 ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.SelfAndRelatedUnits)
+                yield return (DeletePermission.AccessLevel != Core.AccessLevel.ChildAndParentUnits || DeletePermission.AccessLevel == null)
+                                 ? new PrincipalTablePermissionVM(DataAction.Delete, Core.AccessLevel.ChildAndParentUnits)
                                  : DeletePermission;
 
                 yield return (DeletePermission.AccessLevel != Core.AccessLevel.All || DeletePermission.AccessLevel == null)

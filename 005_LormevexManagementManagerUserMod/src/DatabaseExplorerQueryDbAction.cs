@@ -1,4 +1,5 @@
 using Lormevex.Management.Manager.Common;
+using Ninject;
 using Lormevex.Core;
 
 namespace Lormevex.Management.Manager.UserModule

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using Lormevex.Management.Manager.Common;
+using Ninject;
 using Lormevex.Core;
 using Lormevex.Management.Manager;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using Lormevex.Management.Manager.Common;
+using Ninject;
 
 namespace Lormevex.Management.Manager.UserModule
 {

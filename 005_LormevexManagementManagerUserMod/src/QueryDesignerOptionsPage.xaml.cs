@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Controls;
 using Lormevex.Management.Manager.Common;
+using Ninject;
 
 namespace Lormevex.Management.Manager.UserModule
 {

@@ -25,6 +25,12 @@ namespace Lormevex.Management.Manager.UserModule
             private set { DataContext = value; }
         }
 
+        private void ScriptSelectionChanged(object sender, RoutedEventArgs e)
+        {
+            if (ViewModel != null)
+                ViewModel.SelectedScript = ((TextBox)sender).SelectedText;
+        }
+
         /// <summary>
         /// Marks LostFocus handled so it does not bubble past the script box.
         /// </summary>

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 using Lormevex.Core;
 using Lormevex.Management.Manager.Common;
+using Ninject;
 using Microsoft.Win32;
 
 namespace Lormevex.Management.Manager.UserModule

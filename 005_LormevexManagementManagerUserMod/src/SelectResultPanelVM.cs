@@ -7,15 +7,14 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Lormevex.Management.Manager.Common;
-using Microsoft.Windows.Controls;
-using Microsoft.Windows.Controls.Primitives;
-using DataGrid = Microsoft.Windows.Controls.DataGrid;
-using DataGridCell = Microsoft.Windows.Controls.DataGridCell;
-using DataGridTextColumn = Microsoft.Windows.Controls.DataGridTextColumn;
-using DataGridSelectionMode = Microsoft.Windows.Controls.DataGridSelectionMode;
-using DataGridSelectionUnit = Microsoft.Windows.Controls.DataGridSelectionUnit;
-using DataGridGridLinesVisibility = Microsoft.Windows.Controls.DataGridGridLinesVisibility;
-using DataGridColumnHeader = Microsoft.Windows.Controls.Primitives.DataGridColumnHeader;
+using System.Windows.Controls.Primitives;
+using DataGrid = System.Windows.Controls.DataGrid;
+using DataGridCell = System.Windows.Controls.DataGridCell;
+using DataGridTextColumn = System.Windows.Controls.DataGridTextColumn;
+using DataGridSelectionMode = System.Windows.Controls.DataGridSelectionMode;
+using DataGridSelectionUnit = System.Windows.Controls.DataGridSelectionUnit;
+using DataGridGridLinesVisibility = System.Windows.Controls.DataGridGridLinesVisibility;
+using DataGridColumnHeader = System.Windows.Controls.Primitives.DataGridColumnHeader;
 
 namespace Lormevex.Management.Manager.UserModule
 {
