@@ -53,64 +53,38 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
 		}
 
 		/// <summary>
-		/// Builds one top node, TransactionLog, with LogicalSchemas and SecurityConfiguration under
-		/// it. Every node re-queries Backup's CanExecute when its IsChecked changes.
+		/// Builds one top node, All, with Metadata (Schema; Security with Units, Roles, Users and
+		/// TablePermissions), Data (SystemColumns, Rows, DeletedRows) and DomainOptions under it. Every
+		/// node re-queries Backup's CanExecute when its IsChecked changes.
 		/// </summary>
 		private void BuildDomainComponentTree()
 		{
 			_topDomainComponents.Clear();
 
-			var transactionLog = new DomainComponentVM(DomainComponents.TransactionLog);
-			transactionLog.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			_topDomainComponents.Add(transactionLog);
+			var all = AddDomainComponent(null, DomainComponents.All);
+			var metadata = AddDomainComponent(all, DomainComponents.Metadata);
+			AddDomainComponent(metadata, DomainComponents.Schema);
+			var security = AddDomainComponent(metadata, DomainComponents.Security);
+			AddDomainComponent(security, DomainComponents.Units);
+			AddDomainComponent(security, DomainComponents.Roles);
+			AddDomainComponent(security, DomainComponents.Users);
+			AddDomainComponent(security, DomainComponents.TablePermissions);
+			var data = AddDomainComponent(all, DomainComponents.Data);
+			AddDomainComponent(data, DomainComponents.SystemColumns);
+			AddDomainComponent(data, DomainComponents.Rows);
+			AddDomainComponent(data, DomainComponents.DeletedRows);
+			AddDomainComponent(all, DomainComponents.DomainOptions);
+		}
 
-			var logicalSchemas = new DomainComponentVM(DomainComponents.LogicalSchemas);
-			logicalSchemas.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			transactionLog.AddChildComponent(logicalSchemas);
-
-			var physicalSchemas = new DomainComponentVM(DomainComponents.CurrentPhysicalSchema);
-			physicalSchemas.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			logicalSchemas.AddChildComponent(physicalSchemas);
-
-			var nodeTypeConfiguration = new DomainComponentVM(DomainComponents.NodeTypeConfiguration);
-			nodeTypeConfiguration.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			logicalSchemas.AddChildComponent(nodeTypeConfiguration);
-
-			var nodeTypes = new DomainComponentVM(DomainComponents.NodeTypes);
-			nodeTypes.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			nodeTypeConfiguration.AddChildComponent(nodeTypes);
-
-			var linkTypes = new DomainComponentVM(DomainComponents.LinkTypes);
-			linkTypes.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			nodeTypeConfiguration.AddChildComponent(linkTypes);
-
-			var enumerations = new DomainComponentVM(DomainComponents.Enumerations);
-			enumerations.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			nodeTypeConfiguration.AddChildComponent(enumerations);
-
-			var data = new DomainComponentVM(DomainComponents.Content);
-			data.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			nodeTypeConfiguration.AddChildComponent(data);
-
-			var userColors = new DomainComponentVM(DomainComponents.UserColors);
-			userColors.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			logicalSchemas.AddChildComponent(userColors);
-
-			var securityConfiguration = new DomainComponentVM(DomainComponents.SecurityConfiguration);
-			securityConfiguration.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			transactionLog.AddChildComponent(securityConfiguration);
-
-			var users = new DomainComponentVM(DomainComponents.Users);
-			users.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			securityConfiguration.AddChildComponent(users);
-
-			var workgroups = new DomainComponentVM(DomainComponents.Workgroups);
-			workgroups.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			securityConfiguration.AddChildComponent(workgroups);
-
-			var roles = new DomainComponentVM(DomainComponents.Roles);
-			roles.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
-			securityConfiguration.AddChildComponent(roles);
+		/// <summary>
+		/// Adds a node under parent, or as a top node when parent is null.
+		/// </summary>
+		private DomainComponentVM AddDomainComponent(DomainComponentVM parent, DomainComponents domainComponent)
+		{
+			var node = new DomainComponentVM(domainComponent);
+			node.PropertyChanged += (o, e) => { if (e.PropertyName == "IsChecked") { _backupCommand.RefreshCanExecute(); }};
+			if (parent == null) _topDomainComponents.Add(node); else parent.AddChildComponent(node);
+			return node;
 		}
 
 		#endregion
@@ -196,22 +170,25 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
 					ErrorHandler.DisplayErrorMessage(e, _domain, ErrorTypes.BackupError);
 				}
 
-				// This reset runs after both success and failure, putting the buttons back into
-				// their idle state.
-				_backupIsRunning = false;
-				RaisePropertyChanged("BackupButtonVisibility");
-				RaisePropertyChanged("CancelButtonVisibility");
-				RaisePropertyChanged("CloseButtonVisibility");
-				RaisePropertyChanged("ProgressBarVisibility");
-				_backupCommand.RefreshCanExecute();
-				_cancelBackupCommand.RefreshCanExecute();
-
-				if (operationCompletedSuccessfully)
+				// This reset runs on the dispatcher, since it touches the window, after both success
+				// and failure, putting the buttons back into their idle state.
+				DispatcherHelper.RunOnDispatcher(() =>
 				{
-					MessageBox.Show("The backup operation was successful", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
-					// The window handles this event by setting DialogResult, which closes it.
-					if (BackupCompletedSuccessfully != null) BackupCompletedSuccessfully(this, EventArgs.Empty);
-				}
+					_backupIsRunning = false;
+					RaisePropertyChanged("BackupButtonVisibility");
+					RaisePropertyChanged("CancelButtonVisibility");
+					RaisePropertyChanged("CloseButtonVisibility");
+					RaisePropertyChanged("ProgressBarVisibility");
+					_backupCommand.RefreshCanExecute();
+					_cancelBackupCommand.RefreshCanExecute();
+
+					if (operationCompletedSuccessfully)
+					{
+						MessageBox.Show("The backup operation was successful", "Information", MessageBoxButton.OK, MessageBoxImage.Information);
+						// The window handles this event by setting DialogResult, which closes it.
+						if (BackupCompletedSuccessfully != null) BackupCompletedSuccessfully(this, EventArgs.Empty);
+					}
+				});
 			});
 			_backupThread.Start();
 

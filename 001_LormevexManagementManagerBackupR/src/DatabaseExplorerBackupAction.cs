@@ -1,5 +1,6 @@
 using Lormevex.Core;
 using Lormevex.Management.Manager.Common;
+using Ninject;
 
 namespace Lormevex.Management.Manager.BackupRestoreModule
 {

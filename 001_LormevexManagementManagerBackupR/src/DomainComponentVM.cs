@@ -125,7 +125,7 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
                     case DomainComponents.DeletedRows: return "Deleted rows";
                     case DomainComponents.DomainOptions: return "Domain options";
                     case DomainComponents.Roles: return "Roles";
-                    case DomainComponents.RowState: return "Active rows";
+                    case DomainComponents.Rows: return "Active rows";
                     case DomainComponents.Schema: return "Schema";
                     case DomainComponents.Security: return "Security";
                     case DomainComponents.SystemColumns: return "System columns";

@@ -10,10 +10,11 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
 
 		public override void Load()
 		{
-			// Both actions are bound to the same interface, so resolving all
-			// IDatabaseExplorerNodeAction bindings yields both.
+			// The actions are bound to the same interface, so resolving all
+			// IDatabaseExplorerNodeAction bindings yields all three.
 			Kernel.Bind<IDatabaseExplorerNodeAction>().To<DatabaseExplorerBackupAction>();
 			Kernel.Bind<IDatabaseExplorerNodeAction>().To<DatabaseExplorerRestoreAction>();
+			Kernel.Bind<IDatabaseExplorerNodeAction>().To<DatabaseExplorerDropAllAction>();
 			// Registers this instance itself, not a new one, as the shell module.
 			Kernel.Bind<IShellModule>().ToConstant(this);
 		}

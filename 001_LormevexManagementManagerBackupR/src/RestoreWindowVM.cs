@@ -140,7 +140,7 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
             // create restore task
             var restoreTask = new RestoreTask(_domain) {FileName = TargetFileName};
             restoreTask.MessageReceived += (o, e) => AppendToInfoMessage(e.Message);
-            // Captured by the thread lambda and set only after Execute returns without throwing,
+            // Captured by the thread lambda and set only after Run returns without throwing,
             // so the success message appears only then.
             var operationCompletedSuccessfully = false;
 
@@ -151,7 +151,7 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
                     // which reports nothing. The finally block still runs.
                     try
                     {
-                        restoreTask.Execute();
+                        restoreTask.Run();
                         operationCompletedSuccessfully = true;
                     }
                     catch (ThreadAbortException)

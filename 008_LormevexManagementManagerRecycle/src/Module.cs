@@ -8,7 +8,7 @@ namespace Lormevex.Management.Manager.RecycleBin
 
     /// <summary>
     /// Ninject module that registers the three recycle bin actions as IDatabaseExplorerNodeAction
-    /// bindings.
+    /// bindings and itself as the shell module.
     /// </summary>
     public class Module : NinjectModule, IShellModule
     {
@@ -17,6 +17,7 @@ namespace Lormevex.Management.Manager.RecycleBin
             Bind<IDatabaseExplorerNodeAction>().To<DatabaseExplorerOpenRecycleBinAction>();
             Bind<IDatabaseExplorerNodeAction>().To<DatabaseExplorerOpenRecycleBinForTableAction>();
             Bind<IDatabaseExplorerNodeAction>().To<DatabaseExplorerClearRecycleBinAction>();
+            Bind<IShellModule>().ToConstant(this);
         }
 
 

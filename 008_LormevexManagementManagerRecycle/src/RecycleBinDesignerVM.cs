@@ -13,6 +13,7 @@ namespace Lormevex.Management.Manager.RecycleBin
     using System.Windows.Input;
     using Lormevex.Core;
     using Lormevex.Management.Manager.Common;
+    using Ninject;
     
     using Domain = Lormevex.Core.Domain;
 
@@ -295,7 +296,7 @@ namespace Lormevex.Management.Manager.RecycleBin
                                 "id",
                                 tableVM.Table.FullInternalName,
                                 "is_active"),
-                        reader => rowsToRestore.Add(reader["id"].GetGuid().GetValueOrDefault())),
+                        reader => rowsToRestore.Add(DbValue.GetGuid(reader["id"]).GetValueOrDefault())),
                     this._domain);
             
                 // One action per row, each wrapped in its own error handling, so one failing row
@@ -329,7 +330,7 @@ namespace Lormevex.Management.Manager.RecycleBin
         /// </summary>
         private void ClearTableRecycleBin()
         {
-            // This uses the same pattern as restoring, but DeleteRow with DataSource.Database
+            // This uses the same pattern as restoring, but DeleteRow with DataSource.InternalTable
             // removes the rows for good.
             if (this.CurrentTable == null || this.CurrentTables == null)
                 return;
@@ -360,14 +361,14 @@ namespace Lormevex.Management.Manager.RecycleBin
                                 "id",
                                 tableVM.Table.FullInternalName,
                                 "is_active"),
-                        reader => rowsToBeDeleted.Add(reader["id"].GetGuid().GetValueOrDefault())),
+                        reader => rowsToBeDeleted.Add(DbValue.GetGuid(reader["id"]).GetValueOrDefault())),
                     this._domain);
                 
                 var acts = rowsToBeDeleted.Select(
                     id =>
                         new Action(
                             () => ErrorHandler.TryExecuteDbAction(
-                                () => tableVM.Table.DeleteRow(id, DataSource.Database),
+                                () => tableVM.Table.DeleteRow(id, DataSource.InternalTable),
                                 this._domain))).ToList();
 
                 var dlg = new 

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Lormevex.Core;
+using Table = Lormevex.Core.Table;
 
 namespace Lormevex.Management.Manager.RecycleBin
 {

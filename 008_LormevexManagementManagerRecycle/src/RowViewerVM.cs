@@ -149,7 +149,7 @@ namespace Lormevex.Management.Manager.RecycleBin
             // and the real value is read only on copy.
             ErrorHandler.TryExecuteDbAction(() =>
                 rowWasFound = _currentTable.ReadRow(
-                    _currentRowId.Value, DataSource.Default,
+                    _currentRowId.Value, DataSource.InternalTable,
                     columnValues.Where(c =>
                         c.Column.ColumnType != ColumnType.Binary
                         && c.Column.ColumnType != ColumnType.Text
@@ -213,7 +213,7 @@ namespace Lormevex.Management.Manager.RecycleBin
             {
                 return DbValue.GetGuid(columnValue).GetValueOrDefault().ToString();
             }
-            if (columnValue.Column.ColumnType == ColumnType.Enum)
+            if (columnValue.Column.ColumnType == ColumnType.Enumeration)
             {
                 // When a value cannot be read, GetValueOrDefault yields 0, which is then formatted
                 // as a normal value.
@@ -263,7 +263,7 @@ namespace Lormevex.Management.Manager.RecycleBin
                 {
                     var column = _currentTable.GetColumn(CurrentField.FieldName);
                     if (column == null) return null;
-                    return column.Read(_currentRowId.Value, DataSource.Default);
+                    return column.Read(_currentRowId.Value, DataSource.InternalTable);
                 },
                 _currentTable.Domain);
                 // If the column or the read fails, an empty string is put on the clipboard.
