@@ -203,7 +203,7 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 
         public ColumnType TargetColumnType
         {
-            get { return ColumnType.Enum; }
+            get { return ColumnType.Enumeration; }
         }
 
          public bool AllFieldsAreValid

@@ -34,6 +34,9 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 				columnTypes.Add(new ColumnTypeVM((ColumnType) ct));
 			}
 
+			// Types without a name (TimeSpan, which Table.AddColumn does not support) are left out.
+			columnTypes.RemoveAll(c => c.Name.Length == 0);
+
 			// Types are listed alphabetically by name, not in enum order.
 			columnTypes = columnTypes.OrderBy(c => c.Name).ToList();
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Lormevex.Management.Manager.Common;
 
 namespace Lormevex.Management.Manager.SchemaAdminModule
 {

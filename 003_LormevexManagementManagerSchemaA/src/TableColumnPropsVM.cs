@@ -258,12 +258,12 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 						_specificPropsVM = guidUI.ViewModel;
 						_specificPropsUI = guidUI;
 						break;
-					case Lormevex.Core.ColumnType.Enum:
+					case Lormevex.Core.ColumnType.Enumeration:
 						EnumTableColumnPropsUI enumUI = new EnumTableColumnPropsUI( cp.Column as EnumColumn );
 						_specificPropsVM = enumUI.ViewModel;
 						_specificPropsUI = enumUI;
 						break;
-					case Lormevex.Core.ColumnType.Ref:
+					case Lormevex.Core.ColumnType.Reference:
 						RefTableColumnPropsUI refUI = new RefTableColumnPropsUI( cp.Column as RefColumn );
 						_specificPropsVM = refUI.ViewModel;
 						_specificPropsUI = refUI;

@@ -46,10 +46,10 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 				case ColumnType.Boolean: return "boolean";
 				case ColumnType.DateTime: return "date and time";
 				case ColumnType.Decimal: return "decimal";
-				case ColumnType.Enum: return "enumeration";
+				case ColumnType.Enumeration: return "enumeration";
 				case ColumnType.Guid: return "guid";
 				case ColumnType.Integer: return "integer";
-				case ColumnType.Ref: return "reference";
+				case ColumnType.Reference: return "reference";
 				case ColumnType.SmallInteger: return "small integer";
 				case ColumnType.String: return "string";
 				case ColumnType.Text: return "text";
