@@ -125,8 +125,8 @@ namespace Lormevex.Management.Manager.Common
         }
 
         /// <summary>
-        /// The actions bound in IoC whose TargetNodeName is this node's Name, in OrderIndex order,
-        /// each initialized with this node. Built on first read.
+        /// The actions bound in IoC whose TargetNodeName is this node's Name, or empty (offered on every
+        /// node), in OrderIndex order, each initialized with this node. Built on first read.
         /// </summary>
         public ReadOnlyObservableCollection<IDatabaseExplorerNodeAction> Actions
         {
@@ -135,7 +135,7 @@ namespace Lormevex.Management.Manager.Common
                 if (_actions == null)
                 {
                     var actions = IoC.Default.GetAll<IDatabaseExplorerNodeAction>()
-                        .Where(a => a.TargetNodeName == Name)
+                        .Where(a => a.TargetNodeName == Name || string.IsNullOrEmpty(a.TargetNodeName))
                         .OrderBy(a => a.OrderIndex)
                         .ToList();
                     actions.ForEach(a => a.Initialize(this));

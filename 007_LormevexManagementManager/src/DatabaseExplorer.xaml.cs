@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Lormevex.Management.Manager.Common;
 
 namespace Lormevex.Management.Manager {
     /// <summary>
@@ -49,6 +50,17 @@ namespace Lormevex.Management.Manager {
             }
 
         }
+        #endregion
+
+        #region Handle selection
+
+        /// <summary>
+        /// The node selected in the tree becomes the view model's selected node.
+        /// </summary>
+        void HandleSelectedNodeChanged(object sender, RoutedPropertyChangedEventArgs<object> e) {
+            ViewModel.SelectedNode = e.NewValue as IDatabaseExplorerNode;
+        }
+
         #endregion
 
     }

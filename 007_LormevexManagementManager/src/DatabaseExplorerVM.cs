@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Lormevex.Management.Manager.Common;
 using Lormevex.Mananagement.Manager.ConnectionComponent;
 using System.Data.Common;
+using Ninject;
 
 namespace Lormevex.Management.Manager {
 
@@ -244,6 +245,13 @@ namespace Lormevex.Management.Manager {
                 // this exact string.
                 RaisePropertyChanged("SelectedNode");
             }
+        }
+
+        /// <summary>
+        /// Get whether the nodes show their descriptions (the Database Explorer options page).
+        /// </summary>
+        public bool DisplayNodeDescription {
+            get { return IoC.Default.Get<IDatabaseExplorerOptions>().DisplayNodeDescription; }
         }
 
         /// <summary>

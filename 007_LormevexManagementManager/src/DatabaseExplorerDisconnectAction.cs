@@ -1,0 +1,44 @@
+using Lormevex.Management.Manager.Common;
+
+namespace Lormevex.Management.Manager
+{
+    /// <summary>
+    /// Represents the action for disconnecting from a domain; DatabaseExplorerVM does the work.
+    /// </summary>
+    internal class DatabaseExplorerDisconnectAction : DatabaseExplorerNodeActionBase
+    {
+        private DomainDatabaseExplorerNode DomainNode
+        {
+            get { return Node as DomainDatabaseExplorerNode; }
+        }
+
+        public override string TargetNodeName
+        {
+            get { return "Domain"; }
+        }
+
+        public override string DisplayName
+        {
+            get { return "Disconnect"; }
+        }
+
+        public override double OrderIndex
+        {
+            get { return 2; }
+        }
+
+        public override bool CanExecute
+        {
+            get { return (DomainNode != null) && DomainNode.IsConnected; }
+        }
+
+        public override void Execute()
+        {
+            if (!CanExecute)
+                return;
+
+            DatabaseExplorerVM.Default.SelectedNode = Node;
+            DatabaseExplorerVM.Default.DisconnectFromSelectedDomainCommand.Execute(null);
+        }
+    }
+}
