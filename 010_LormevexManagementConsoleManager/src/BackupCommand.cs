@@ -137,7 +137,7 @@ namespace Lormevex.Management.ConsoleManager {
 				Console.WriteLine(e.Message);
 				Console.WriteLine();
 				return;
-			} catch (IOException e) {
+			} catch (Exception e) when (e is IOException || e is UnauthorizedAccessException) {
 				Console.WriteLine(e.Message);
 				Console.WriteLine();
 				return;

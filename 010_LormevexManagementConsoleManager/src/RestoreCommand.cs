@@ -118,7 +118,7 @@ namespace Lormevex.Management.ConsoleManager
                 Console.WriteLine();
                 return;
             }
-            catch (IOException ex)
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
             {
                 Console.WriteLine(ex.Message);
                 Console.WriteLine();
