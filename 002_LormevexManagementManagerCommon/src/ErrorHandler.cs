@@ -55,11 +55,8 @@ namespace Lormevex.Management.Manager.Common
             // BeginInvoke queues the modal dialog on the UI thread, so callers on worker threads
             // may report errors and the call returns before the dialog is closed.
             Application.Current.Dispatcher.BeginInvoke(new Action(()
-                => new ErrorWindow(e, domain, errorType)
-                {
-                    Title = errorTitle,
-                    Owner = IoC.Default.Get<IShell>().OwnerForDialogWindows
-                }.ShowDialog()));
+                => new ErrorWindow(e, domain, errorType) { Title = errorTitle }
+                    .ShowDialogWindow(IoC.Default.Get<IShell>().OwnerForDialogWindows)));
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace Lormevex.Management.Manager.Common
             _errorType = errorType;
             // A null exception would fail here with a NullReferenceException; the report builder
             // also rejects null.
-            tErrorMessage.Text = e.Message;
+            ErrorMessage = e.Message;
         }
 
         #endregion

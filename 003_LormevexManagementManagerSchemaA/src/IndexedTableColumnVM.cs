@@ -1,31 +1,14 @@
-using System;
 using Lormevex.Core;
-using Lormevex.Management.Manager.Common;
 
 namespace Lormevex.Management.Manager.SchemaAdminModule
 {
   /// <summary>
-  /// Display wrapper around one column chosen for a new index (NewIndexWindowVM).
+  /// One column chosen for a new index (NewIndexWindowVM), shown like a table column.
   /// </summary>
-  internal class IndexedTableColumnVM : ViewModelBase
+  internal class IndexedTableColumnVM : TableColumnVM
   {
-    private readonly Column _column;
-
-    public IndexedTableColumnVM(Column column)
+    public IndexedTableColumnVM(Column column) : base(column)
     {
-      if (column == null) throw new ArgumentNullException("column");
-
-      _column = column;
-    }
-
-    public Column Column
-    {
-      get { return _column; }
-    }
-
-    public string Name
-    {
-      get { return ErrorHandler.TryExecuteDbAction(() => _column.Name, _column.Domain); }
     }
   }
 }

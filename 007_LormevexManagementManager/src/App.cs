@@ -15,8 +15,7 @@ namespace Lormevex.Management.Manager
         {
             IoC.Default = new StandardKernel(
                 new ShellModule(),
-                // The modules, each as its project comes into the build (and into the project
-                // references of Lormevex.Management.Manager.csproj):
+                // The modules, each also a project reference of Lormevex.Management.Manager.csproj:
                 new BackupRestoreModule.Module(),
                 new SchemaAdminModule.Module(),
                 new SecurityAdminModule.Module(),
