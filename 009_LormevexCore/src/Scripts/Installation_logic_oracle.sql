@@ -155,7 +155,8 @@ begin
 	delete from meta_table_acl where principal_name = a_user_name;
 	delete from meta_users where user_name = a_user_name;
 	begin
-		-- Fails while the user is connected; without its meta_users row it has no rights here.
+		-- Locked first, as PostgreSQL revokes connect: the drop fails while the user is connected.
+		execute immediate 'alter user ' || meta_t_q(a_user_name) || ' account lock';
 		execute immediate 'drop user ' || meta_t_q(a_user_name);
 	exception when others then
 		null;
@@ -686,7 +687,7 @@ begin
 end;
 --go
 create or replace procedure meta_add_string_column(a_table_id raw, a_column_id raw, a_column_name varchar2) is
-begin meta_t_add_column('string', 'varchar2(2000)', a_table_id, a_column_id, a_column_name); end;
+begin meta_t_add_column('string', 'varchar2(2000 char)', a_table_id, a_column_id, a_column_name); end;
 --go
 create or replace procedure meta_add_ref_column(a_table_id raw, a_column_id raw, a_column_name varchar2) is
 begin meta_t_add_column('ref', 'raw(16)', a_table_id, a_column_id, a_column_name); end;

@@ -82,7 +82,7 @@ declare
 			|| 'order_index, is_not_null, customization_level, cast(''meta_' || a_kind || '_columns'' as varchar2(30)) column_type from meta_' || a_kind || '_columns';
 	end;
 begin
-	add_kind('string', ', default_value varchar2(2000), max_length number(10)');
+	add_kind('string', ', default_value varchar2(2000 char), max_length number(10)');
 	add_kind('ref', ', default_value raw(16), ref_checking number(10) default 1 not null');
 	add_kind('big_int', ', default_value number(19), maximum number(19), minimum number(19)');
 	add_kind('binary', null);
@@ -200,4 +200,7 @@ grant update (display_name, description) on meta_tables to public
 grant update (display_name) on meta_enum_members to public
 --go
 grant update (cascade_delete) on meta_ref_targets to public
+--go
+-- DbmsInfo.AdjustDbmsFeatures writes COLUMN_RENAMING when any user logs on, as the name answered is oracle.
+grant update (is_enabled) on meta_dbms_features to public
 --go
