@@ -293,6 +293,12 @@ namespace Lormevex.Core
                 yield return "while";
                 yield return "with";
                 yield return "writetext";
+
+                // PostgreSQL, which takes SQL Server's place where none runs, reserves these as well.
+                foreach (var word in ("analyse analyze array asymmetric binary both cast collation concurrently current_catalog current_role " +
+                    "current_schema deferrable do false freeze ilike initially isnull lateral leading limit localtime localtimestamp natural " +
+                    "notnull offset only overlaps placing returning similar symmetric tablesample trailing true using variadic verbose window").Split(' '))
+                    yield return word;
             }
         }
 

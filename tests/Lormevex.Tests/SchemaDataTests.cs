@@ -209,6 +209,7 @@ namespace Lormevex.Tests
             var target = r.AddTarget(t);
             Assert.Equal(DbErrorCode.AddingTableWithDuplicateName, Code(() => domain.AddTable("errs")));
             Assert.Equal(DbErrorCode.AddingColumnWithDuplicateName, Code(() => t.AddColumn("TITLE", ColumnType.Integer)));
+            Assert.Throws<ArgumentException>(() => t.AddColumn("limit", ColumnType.Integer)); // a PostgreSQL keyword
             Assert.Equal(DbErrorCode.DeletingSystemColumn, Code(() => t.SystemColumns.Owner.Delete()));
             Assert.Equal(DbErrorCode.RenamingSystemColumn, Code(() => t.SystemColumns.Owner.Name = "boss"));
             Assert.Equal(DbErrorCode.AddingDuplicateRefTarget, Code(() => r.AddTarget(t)));
@@ -297,7 +298,8 @@ namespace Lormevex.Tests
                 t.RestoreRow(a);
                 Assert.Equal("a", title.Read(a).GetString());
                 t.DeleteRow(b);
-                t.DeleteRow(b, DataSource.InternalTable);
+                Assert.True(t.DeleteRow(b, DataSource.InternalTable));
+                Assert.False(t.DeleteRow(b, DataSource.InternalTable));
                 Assert.Equal(new long[] { 1, 0, 1 }, new[] { t.RowCount, t.DeletedRowCount, t.InternalRowCount });
             }
             finally

@@ -1,5 +1,6 @@
 using System;
 using System.Data.Common;
+using System.Data.Odbc;
 using System.Linq;
 using Lormevex.Core;
 using Xunit;
@@ -231,9 +232,12 @@ namespace Lormevex.Tests
         [InlineData("self", DbErrorCode.BuildingCycleOfUnits)]
         [InlineData("user", DbErrorCode.AddingUserWithDuplicateName)]
         [InlineData("role", DbErrorCode.AddingRoleWithDuplicateName)]
+        [InlineData("roleasuser", DbErrorCode.AddingRoleWithDuplicateName)]
+        [InlineData("userasrole", DbErrorCode.AddingUserWithDuplicateName)]
         [InlineData("unit", DbErrorCode.AddingUnitWithDuplicateName)]
         [InlineData("current", DbErrorCode.DeletingCurrentUser)]
         [InlineData("noright", DbErrorCode.CurrentUserHasNoPermissionToChangeSecurity)]
+        [InlineData("shadow", DbErrorCode.CurrentUserHasNoPermissionToChangeSecurity)]
         public void RulesRefuseWithErrorCode(string rule, DbErrorCode expected)
         {
             var domain = _db.Connect();
@@ -259,12 +263,29 @@ namespace Lormevex.Tests
                     domain.AddRole(name);
                     act = () => domain.AddRole(name);
                     break;
+                case "roleasuser":
+                    domain.AddUser(name, "pw");
+                    act = () => domain.AddRole(name);
+                    break;
+                case "userasrole":
+                    domain.AddRole(name);
+                    act = () => domain.AddUser(name, "pw");
+                    break;
                 case "unit":
                     domain.AddUnit(name);
                     act = () => domain.AddUnit(name);
                     break;
                 case "current":
                     act = () => domain.GetUser(_db.Admin).Delete();
+                    break;
+                case "shadow":
+                    // a temp table named like a metadata table must not lend its rows to the functions
+                    domain.AddUser(name, "pw");
+                    var con = _db.Connect(name, "pw").DbAccess.DbConnection;
+                    con.Open();
+                    try { new OdbcCommand("create temp table meta_users as select 'ruleshadow'::varchar as user_name, 1 as can_change_security; grant select on meta_users to public", con).ExecuteNonQuery(); }
+                    catch (DbException) { }
+                    act = () => new OdbcCommand("select meta_add_role('ruleshadow')", con).ExecuteNonQuery();
                     break;
                 default:
                     domain.AddUser(name, "pw");

@@ -89,8 +89,9 @@ go
 create function meta_add_user(a_user_name varchar, a_user_password varchar) returns void language plpgsql security definer as $$
 begin
 	perform meta_check_security();
-	if exists (select 1 from meta_users where user_name = a_user_name) then
-		raise exception 'A user named % already exists #error_code=20041', a_user_name;
+	-- Users and roles share the principal names that meta_table_acl holds.
+	if exists (select 1 from meta_principals where principal_name = a_user_name) then
+		raise exception 'A user or role named % already exists #error_code=20041', a_user_name;
 	end if;
 	if exists (select 1 from pg_roles where rolname = a_user_name and (rolsuper or rolname = current_user)) then
 		raise exception 'The name % cannot be used for a user', a_user_name;
@@ -99,7 +100,8 @@ begin
 	execute format('%s role %I login' || case when a_user_password = '' then '' else ' password %L' end,
 		case when exists (select 1 from pg_roles where rolname = a_user_name) then 'alter' else 'create' end,
 		a_user_name, nullif(a_user_password, ''));
-	execute format('grant connect, temporary on database %I to %I', current_database(), a_user_name);
+	-- No TEMPORARY: a temp table would come first in the search path of these security definer functions.
+	execute format('grant connect on database %I to %I', current_database(), a_user_name);
 	insert into meta_users (user_name) values (a_user_name);
 end $$
 go
@@ -169,8 +171,8 @@ go
 create function meta_add_role(a_role_name varchar) returns void language plpgsql security definer as $$
 begin
 	perform meta_check_security();
-	if exists (select 1 from meta_roles where role_name = a_role_name) then
-		raise exception 'A role named % already exists #error_code=20034', a_role_name;
+	if exists (select 1 from meta_principals where principal_name = a_role_name) then
+		raise exception 'A user or role named % already exists #error_code=20034', a_role_name;
 	end if;
 	insert into meta_roles (role_name) values (a_role_name);
 end $$
@@ -993,10 +995,11 @@ begin
 end
 $$
 go
-create or replace function meta_delete_table_row(a_table_id bytea, a_row_id bytea) returns void language plpgsql security definer as $$
+-- One result row when the row was deleted and none when no row has this id, which ExecuteNonQuery counts.
+create or replace function meta_delete_table_row(a_table_id bytea, a_row_id bytea) returns setof integer language plpgsql security definer as $$
 begin
 	perform meta_t_row_owner(a_table_id, a_row_id);
-	perform meta_t_delete_row(a_table_id, a_row_id, false);
+	return query select 1 where meta_t_delete_row(a_table_id, a_row_id, false) > 0;
 end
 $$
 go
