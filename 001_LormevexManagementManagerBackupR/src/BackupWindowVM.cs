@@ -165,6 +165,10 @@ namespace Lormevex.Management.Manager.BackupRestoreModule
 					backupTask.Run();
 					operationCompletedSuccessfully = true;
 				}
+				catch (ThreadAbortException)
+				{
+					// the backup was canceled; CancelBackup reports it
+				}
 				catch (Exception e)
 				{
 					ErrorHandler.DisplayErrorMessage(e, _domain, ErrorTypes.BackupError);

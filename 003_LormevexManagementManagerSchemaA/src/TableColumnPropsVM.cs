@@ -108,6 +108,8 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 				PopulateColumnProperties();
 
 				RaisePropertyChanged( "CurrentColumn" );
+				// the designer's Save follows: edits left behind with the old column are gone
+				RaisePropertyChanged( "HasUnsavedChanges" );
 			}
 		}
 		private void OnCurrentColumnRefresh( Object sender, EventArgs e )

@@ -141,9 +141,9 @@ namespace Lormevex.Management.Manager.UserModule
             var cellInfo = _dataGrid.CurrentCell;
             var dataGridRow = cellInfo.Item as TableDataRow;
             var columnIndex = _dataGrid.Columns.IndexOf(_dataGrid.CurrentCell.Column);
-            // The upper bound allows the extra row-index column; selecting "#" itself gives index
-            // 0, which passes this check and asks the row for value -1.
-            if (dataGridRow != null && columnIndex >= 0 && columnIndex < dataGridRow.ColumnDisplayValues.Count + 1)
+            // The bounds skip the row-index column "#" (index 0), which has no value to copy;
+            // Ctrl+C there would hand Clipboard.SetText a null.
+            if (dataGridRow != null && columnIndex > 0 && columnIndex < dataGridRow.ColumnDisplayValues.Count + 1)
             {
                 Clipboard.SetText(dataGridRow.GetColumnValue(columnIndex - 1));
             }

@@ -74,8 +74,10 @@ namespace Lormevex.Management.Manager
         {
             foreach (var designer in IoC.Default.Get<IShell>().DesignerContainer.Designers)
             {
-                // Every designer is saved, whether or not it has unsaved changes.
-                designer.SaveChanges();
+                // Only designers with unsaved changes are saved: a table designer with no
+                // current column has nothing to save and would throw.
+                if (designer.HasUnsavedChanges)
+                    designer.SaveChanges();
             }
         }
     }
