@@ -138,9 +138,6 @@ create view meta_principal_members as
 	cycle principal_name set is_cycle to '1' default '0'
 	select distinct user_name, principal_name from m
 --go
--- each unit with itself and every unit below it (unit_id lies inside ancestor_id)
-create view meta_unit_tree as select unit_id as ancestor_id, child_unit_id as unit_id from meta_unit_all_children
---go
 create view meta_table_acl_full_access as
 	select distinct a.table_id, m.user_name, a.access_type
 	from meta_table_acl a join meta_principal_members m on m.principal_name = a.principal_name
@@ -153,18 +150,18 @@ create view meta_table_acl_own_rows as
 --go
 -- levels 2 Unit, 3 ChildUnits, 4 ParentUnits, 5 ChildAndParentUnits: the units whose members' rows the user reaches
 create view meta_table_acl_unit_access as
+	select a.table_id, m.user_name, t.child_unit_id as unit_id, a.access_type
+	from meta_table_acl a
+	join meta_principal_members m on m.principal_name = a.principal_name
+	join meta_user_units u on u.user_name = m.user_name
+	join meta_unit_all_children t on (t.unit_id = u.unit_id and (t.child_unit_id = u.unit_id or a.access_level in (3, 5)))
+	where a.access_level between 2 and 5
+	union
 	select a.table_id, m.user_name, t.unit_id, a.access_type
 	from meta_table_acl a
 	join meta_principal_members m on m.principal_name = a.principal_name
 	join meta_user_units u on u.user_name = m.user_name
-	join meta_unit_tree t on (t.ancestor_id = u.unit_id and (t.unit_id = u.unit_id or a.access_level in (3, 5)))
-	where a.access_level between 2 and 5
-	union
-	select a.table_id, m.user_name, t.ancestor_id, a.access_type
-	from meta_table_acl a
-	join meta_principal_members m on m.principal_name = a.principal_name
-	join meta_user_units u on u.user_name = m.user_name
-	join meta_unit_tree t on t.unit_id = u.unit_id
+	join meta_unit_all_children t on t.child_unit_id = u.unit_id
 	where a.access_level in (4, 5)
 --go
 create view meta_user_acl_full_access as

@@ -164,15 +164,6 @@ create view meta_principal_members as
 	)
 	select user_name, principal_name from m
 go
--- each unit with itself and every unit below it (unit_id lies inside ancestor_id)
-create view meta_unit_tree as
-	with recursive t (ancestor_id, unit_id) as (
-		select unit_id, unit_id from meta_units
-		union
-		select t.ancestor_id, p.unit_id from t join meta_unit_parents p on p.parent_unit_id = t.unit_id
-	)
-	select ancestor_id, unit_id from t
-go
 create view meta_table_acl_full_access as
 	select distinct a.table_id, m.user_name, a.access_type
 	from meta_table_acl a join meta_principal_members m on m.principal_name = a.principal_name
@@ -185,18 +176,18 @@ create view meta_table_acl_own_rows as
 go
 -- levels 2 Unit, 3 ChildUnits, 4 ParentUnits, 5 ChildAndParentUnits: the units whose members' rows the user reaches
 create view meta_table_acl_unit_access as
+	select distinct a.table_id, m.user_name, t.child_unit_id as unit_id, a.access_type
+	from meta_table_acl a
+	join meta_principal_members m on m.principal_name = a.principal_name
+	join meta_user_units u on u.user_name = m.user_name
+	join meta_unit_all_children t on (t.unit_id = u.unit_id and (t.child_unit_id = u.unit_id or a.access_level in (3, 5)))
+	where a.access_level between 2 and 5
+	union
 	select distinct a.table_id, m.user_name, t.unit_id, a.access_type
 	from meta_table_acl a
 	join meta_principal_members m on m.principal_name = a.principal_name
 	join meta_user_units u on u.user_name = m.user_name
-	join meta_unit_tree t on (t.ancestor_id = u.unit_id and (t.unit_id = u.unit_id or a.access_level in (3, 5)))
-	where a.access_level between 2 and 5
-	union
-	select distinct a.table_id, m.user_name, t.ancestor_id, a.access_type
-	from meta_table_acl a
-	join meta_principal_members m on m.principal_name = a.principal_name
-	join meta_user_units u on u.user_name = m.user_name
-	join meta_unit_tree t on t.unit_id = u.unit_id
+	join meta_unit_all_children t on t.child_unit_id = u.unit_id
 	where a.access_level in (4, 5)
 go
 create view meta_user_acl_full_access as
@@ -211,7 +202,7 @@ go
 grant select on meta_tables, meta_columns, meta_string_columns, meta_ref_columns, meta_big_int_columns, meta_binary_columns,
 	meta_bool_columns, meta_datetime_columns, meta_enum_columns, meta_int_columns, meta_decimal_columns, meta_small_int_columns,
 	meta_guid_columns, meta_text_columns, meta_enum_members, meta_ref_targets, meta_indexes, meta_table_acl, meta_table_columns,
-	meta_principal_members, meta_unit_tree, meta_table_acl_full_access, meta_table_acl_own_rows, meta_table_acl_unit_access,
+	meta_principal_members, meta_table_acl_full_access, meta_table_acl_own_rows, meta_table_acl_unit_access,
 	meta_user_acl_full_access, meta_user_acl_own_rows, meta_user_acl_unit_access to public
 go
 -- captions, order and cascade_delete are written directly by the core; a trigger in the logic script checks CanChangeSchema
