@@ -201,6 +201,7 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
         private bool TableHasDuplicateIndex()
         {
             var indexes = ErrorHandler.TryExecuteDbAction(() => _table.Indexes.ToList(), _table.Domain);
+            if (indexes == null) { return false; } // Safety check
             foreach (Index idx in indexes)
             {
                 List<Column> idxColumns = idx.Columns.ToList();
