@@ -211,7 +211,7 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
                 // database round trip.
                 if (value.AccessLevel == _selectPermissionVM.AccessLevel) return;
 
-                ErrorHandler.TryExecuteDbAction(() =>
+                var succeeded = ErrorHandler.TryExecuteDbAction(() =>
                 {
                     // Every Select permission of the principal is revoked before the grant, so
                     // afterwards at most one remains. This is skipped when nothing was granted
@@ -221,10 +221,12 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
 
                     if (value.AccessLevel != null)
                         _table.Grant(_principal, DataAction.Select, value.AccessLevel.Value);
+                    return true;
                 }, _table.Domain);
+                if (!succeeded) return;
 
-                // Runs even if TryExecuteDbAction reported a failure, so the shown level can
-                // differ from what is stored until the set is reloaded.
+                // Runs only if TryExecuteDbAction reported success, so the shown level matches
+                // what is stored.
                 _selectPermissionVM.AccessLevel = value.AccessLevel;
             }
         }
@@ -242,14 +244,16 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
 
                 if (value.AccessLevel == _insertPermissionVM.AccessLevel) return;
 
-                ErrorHandler.TryExecuteDbAction(() =>
+                var succeeded = ErrorHandler.TryExecuteDbAction(() =>
                 {
                     if (_insertPermissionVM.AccessLevel != null)
                         _table.GetPrincipalPermissions(_principal).Where(p => p.DataAction == DataAction.Insert).ToList().ForEach(p => _table.Revoke(p));
 
                     if (value.AccessLevel != null)
                         _table.Grant(_principal, DataAction.Insert, value.AccessLevel.Value);
+                    return true;
                 }, _table.Domain);
+                if (!succeeded) return;
 
                 _insertPermissionVM.AccessLevel = value.AccessLevel;
             }
@@ -268,14 +272,16 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
 
                 if (value.AccessLevel == _updatePermission.AccessLevel) return;
 
-                ErrorHandler.TryExecuteDbAction(() =>
+                var succeeded = ErrorHandler.TryExecuteDbAction(() =>
                 {
                     if (_updatePermission.AccessLevel != null)
                         _table.GetPrincipalPermissions(_principal).Where(p => p.DataAction == DataAction.Update).ToList().ForEach(p => _table.Revoke(p));
 
                     if (value.AccessLevel != null)
                         _table.Grant(_principal, DataAction.Update, value.AccessLevel.Value);
+                    return true;
                 }, _table.Domain);
+                if (!succeeded) return;
 
                 _updatePermission.AccessLevel = value.AccessLevel;
             }
@@ -294,14 +300,16 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
 
                 if (value.AccessLevel == _deletePermission.AccessLevel) return;
 
-                ErrorHandler.TryExecuteDbAction(() =>
+                var succeeded = ErrorHandler.TryExecuteDbAction(() =>
                 {
                     if (_deletePermission.AccessLevel != null)
                         _table.GetPrincipalPermissions(_principal).Where(p => p.DataAction == DataAction.Delete).ToList().ForEach(p => _table.Revoke(p));
 
                     if (value.AccessLevel != null)
                         _table.Grant(_principal, DataAction.Delete, value.AccessLevel.Value);
+                    return true;
                 }, _table.Domain);
+                if (!succeeded) return;
 
                 _deletePermission.AccessLevel = value.AccessLevel;
             }
