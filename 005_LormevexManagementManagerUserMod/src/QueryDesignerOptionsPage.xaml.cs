@@ -58,7 +58,7 @@ namespace Lormevex.Management.Manager.UserModule
             }
             // The trimmed value is what is stored; empty text leaves the stored family unchanged,
             // which keeps the setter's empty-value exception from firing.
-            if (!String.IsNullOrEmpty(cbFontFamily.Text))
+            if (!String.IsNullOrWhiteSpace(cbFontFamily.Text))
             {
                 options.FontFamily = cbFontFamily.Text.Trim();                
             }
