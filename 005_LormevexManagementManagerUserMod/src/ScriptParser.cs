@@ -54,18 +54,17 @@ namespace Lormevex.Management.Manager.UserModule
                 return script.Trim();
             }
 
-            // Removes everything from "--" up to and including the next CRLF, or to the end of the
-            // text if there is none. This also matches "--" inside string literals, and a line
-            // ending in a bare LF is cut to the end of the script.
+            // Removes everything from "--" up to and including the next line break, or to the end of the
+            // text if there is none. This also matches "--" inside string literals.
             while (script.Contains(SqlComment1))
             {
                 int start = script.IndexOf(SqlComment1, StringComparison.Ordinal);
                 // If "--" is found at index 0, end is still positive because the search starts at
-                // start, so a CRLF at index 0 can never be found here.
-                int end = script.IndexOf(LineEnd, start, StringComparison.Ordinal);
+                // start, so a line break at index 0 can never be found here.
+                int end = script.IndexOf("\n", start, StringComparison.Ordinal);
                 if (end > 0)
                 {
-                    script = script.Substring(0, start) + script.Substring(end + LineEnd.Length, script.Length - end - LineEnd.Length);
+                    script = script.Substring(0, start) + script.Substring(end + 1);
                 }
                 else
                 {
@@ -108,7 +107,7 @@ namespace Lormevex.Management.Manager.UserModule
             {
                 yield break;
             }
-            foreach (string part in Regex.Split(script.Trim(), GoStatement, RegexOptions.IgnoreCase))
+            foreach (string part in Regex.Split(script, GoStatement, RegexOptions.IgnoreCase))
             {
                 if (String.IsNullOrEmpty(part.Trim()))
                 {
