@@ -135,6 +135,10 @@ namespace Lormevex.Management.Manager.UserModule
       {
         _rows.Clear();
         _columnInfos.Clear();
+        _hasExecutionError = false;
+        _sqlException = null;
+        ExecutionSummaryColor = Colors.Black;
+        CopyErrorButtonIsVisible = Visibility.Collapsed;
 
         var stopwatch = new Stopwatch();
         stopwatch.Start();
