@@ -262,15 +262,14 @@ namespace Lormevex.Management.Manager.RecycleBin
         /// </summary>
         private void RestoreAllTableRows()
         {
-            // The prompt names only CurrentTable, but the loop below works on every selected table
-            // in CurrentTables.
+            // The prompt names every selected table in CurrentTables, which the loop below works on.
             if (this.CurrentTable == null || this.CurrentTables == null)
                 return;
 
             if (MessageBox.Show(
                 string.Format(
-                    "Do you want to restore all deleted rows in the table '{0}'?",
-                    this.CurrentTable.TableName),
+                    "Do you want to restore all deleted rows in the table(s) '{0}'?",
+                    string.Join("', '", this.CurrentTables.Select(t => t.TableName))),
                 "Confirm restoring the rows",
                 MessageBoxButton.YesNo,
                 MessageBoxImage.Question,
@@ -337,8 +336,8 @@ namespace Lormevex.Management.Manager.RecycleBin
 
             if (MessageBox.Show(
                 string.Format(
-                    "Do you want to clear the recycle bin of the table '{0}'?",
-                    this.CurrentTable.TableName),
+                    "Do you want to clear the recycle bin of the table(s) '{0}'?",
+                    string.Join("', '", this.CurrentTables.Select(t => t.TableName))),
                 "Confirm clearing the recycle bin",
                 MessageBoxButton.YesNo,
                 MessageBoxImage.Question,
