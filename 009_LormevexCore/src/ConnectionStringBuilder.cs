@@ -142,9 +142,9 @@ namespace Lormevex.Core
                 throw new ArgumentNullException("connectionString");
             }
 
-            // The value must sit in braces; the class also lets '|' through, so "Driver={Oracle in
-            // XE};" yields "Oracle in XE".
-            var match = Regex.Match(connectionString, @"Driver\s*=\s*{[\w|.|\-|,|\\|/|:| ]+}\s*;?", RegexOptions.IgnoreCase);
+            // The value must sit in braces and may hold any character but '}' and '=', so
+            // "Driver={Oracle in XE};" yields "Oracle in XE".
+            var match = Regex.Match(connectionString, @"Driver\s*=\s*{[^}=]+}\s*;?", RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 // Splitting on '=' keeps only the text up to a second '=', which the character
@@ -176,10 +176,10 @@ namespace Lormevex.Core
             // A space in the name matches any whitespace run. The name is not escaped, so regex
             // characters in it act as pattern syntax. The match is not anchored, so "Pwd" could
             // also hit a key ending in "Pwd".
-            var match = Regex.Match(connectionString, string.Format(@"{0}\s*=\s*[\w|.|\-|,|\\|/|:| ]+\s*;?", parameterName.Replace(" ", @"\s+")), RegexOptions.IgnoreCase);
+            var match = Regex.Match(connectionString, string.Format(@"{0}\s*=\s*[^;]+\s*;?", parameterName.Replace(" ", @"\s+")), RegexOptions.IgnoreCase);
             if (match.Success)
             {
-                string[] tokens = match.Value.Split('=');
+                string[] tokens = match.Value.Split(new[] { '=' }, 2);
                 // "Uid = sa ;" gives "sa"; inner spaces survive the trim.
                 return tokens[1].Trim(';', ' ', '\t');
             }

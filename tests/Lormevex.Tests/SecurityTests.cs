@@ -51,6 +51,14 @@ namespace Lormevex.Tests
         }
 
         [Fact]
+        public void StoredConnectionStringKeepsSymbols()
+        {
+            const string stored = "Driver={PostgreSQL Unicode(x64)};Server=localhost;Database=db;Uid=u;Pwd=p@ss!;";
+            var config = new DomainConfiguration { DbProviderName = "MSSQLSERVER", DbConnectionString = stored };
+            Assert.Equal(stored, config.GetConnectionStringBuilder().Build());
+        }
+
+        [Fact]
         public void LogoutJob()
         {
             var output = Run("logout", "listusers");
