@@ -181,7 +181,7 @@ namespace Lormevex.Core
                     cmd.CommandText = string.Format("select {0} from {1} where {2}=?", "is_enabled", _domain.GetObjectFullName("meta_dbms_features"), "feature_name");
                     cmd.Parameters.Add(_domain.DbAccess.CreateParameter("feature_name", OdbcType.NVarChar, featureName));
                 },
-                result => resultValue = Convert.ToInt16(result) == 1);
+                result => resultValue = result == null || Convert.ToInt16(result) == 1);
             return resultValue;
         }
 
