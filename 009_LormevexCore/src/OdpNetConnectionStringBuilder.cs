@@ -68,7 +68,7 @@ namespace Lormevex.Core
         }
 
         /// <summary>
-        /// Parse reads this, but Build never writes it, so a value of true is lost on a Build.
+        /// Parse reads this, and Build writes it only when it is true.
         /// </summary>
         public bool ValidateConnection
         {
@@ -255,6 +255,11 @@ namespace Lormevex.Core
                 repository = repository + "Pooling=" + Pooling + ";";
             }
 
+            if (ValidateConnection)
+            {
+                repository = repository + "Validate Connection=" + ValidateConnection + ";";
+            }
+
             if (StatementCachePurge)
             {
                 repository = repository + "Statement Cache Purge=" + StatementCachePurge + ";";
@@ -345,8 +350,8 @@ namespace Lormevex.Core
 
         private static string ParseDbName(string connectionString)
         {
-            // Word characters only, so a dotted service name yields an empty string.
-            var match = System.Text.RegularExpressions.Regex.Match(connectionString, @"SERVICE_NAME\s*=\s*\w+\s*\)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            // Word characters, dots and hyphens are allowed in the service name.
+            var match = System.Text.RegularExpressions.Regex.Match(connectionString, @"SERVICE_NAME\s*=\s*[\w.-]+\s*\)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 var parts = match.Value.Split('=');
