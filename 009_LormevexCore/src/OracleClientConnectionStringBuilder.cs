@@ -214,9 +214,9 @@ namespace Lormevex.Core
 
         private static string ParseDbName(string connectionString)
         {
-            // Only word characters can match, so a service name containing a dot or hyphen is not
-            // found and the result is empty.
-            var match = System.Text.RegularExpressions.Regex.Match(connectionString, @"SERVICE_NAME\s*=\s*\w+\s*\)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            // Matches service names made of word characters, dots or hyphens; when none is found
+            // the result is empty.
+            var match = System.Text.RegularExpressions.Regex.Match(connectionString, @"SERVICE_NAME\s*=\s*[\w.-]+\s*\)", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 var parts = match.Value.Split('=');
