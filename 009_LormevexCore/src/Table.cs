@@ -662,7 +662,7 @@ namespace Lormevex.Core
 
             Domain.DbAccess.ExecuteReader(cmd =>
                                               {
-                                                  cmd.CommandText = string.Format("select {0},{1},{2},{3},{4},{5},{6} from {7} where {8}=?",
+                                                  cmd.CommandText = string.Format("select {0},{1},{2},{3},{4},{5},{6} from {7} where {8}=? and {9}=?",
                                                                                   "column_name",
                                                                                   "display_name",
                                                                                   "description",
@@ -671,8 +671,10 @@ namespace Lormevex.Core
                                                                                   "customization_level",
                                                                                   "column_type",
                                                                                   Domain.GetObjectFullName("meta_table_columns"),
-                                                                                  "column_id");
+                                                                                  "column_id",
+                                                                                  "table_id");
                                                   cmd.Parameters.Add(Domain.DbAccess.CreateParameter("column_id", OdbcType.Binary, columnId.ToByteArray()));
+                                                  cmd.Parameters.Add(Domain.DbAccess.CreateParameter("table_id", OdbcType.Binary, GetRawId()));
                                               },
                                               reader =>
                                               {

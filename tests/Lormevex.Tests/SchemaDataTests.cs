@@ -215,6 +215,7 @@ namespace Lormevex.Tests
             Assert.Equal(DbErrorCode.AddingDuplicateRefTarget, Code(() => r.AddTarget(t)));
             Assert.Equal(DbErrorCode.AddingDuplicateTablePermission, Code(() => t.Grant(DataAction.Select)));
             var title = t.GetColumn("title");
+            Assert.Null(child.GetColumn(title.Id)); // a column of another table
             t.AddIndex(true, title);
             Assert.Equal(DbErrorCode.AddingIndexWithDuplicateColumnSet, Code(() => t.AddIndex(title)));
             var parent = t.InsertRow(title.Value("a"));
