@@ -39,6 +39,7 @@ namespace Lormevex.Management.ConsoleManager
             {
                 DisplayCommandPrompt();
                 String commandStr = Console.ReadLine();
+                if (commandStr == null) break;
                 // Blank or whitespace-only lines just show the prompt again.
                 if (String.IsNullOrEmpty(commandStr)) continue;
                 if (commandStr.Trim().Length == 0) continue;

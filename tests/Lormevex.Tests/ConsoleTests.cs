@@ -28,6 +28,12 @@ namespace Lormevex.Tests
             Assert.DoesNotContain("Exception", output);
         }
 
+        [Fact]
+        public void EndOfInputEndsTheConsole()
+        {
+            Assert.Contains(List, ConsoleRunner.Run("help"));
+        }
+
         [Theory]
         [InlineData("help -c \"login\"", LoginFull, List)]                  // quote marks are dropped
         [InlineData("help -c \"login install\"", NoCommand, LoginFull)]     // a quoted value keeps its space
