@@ -42,9 +42,9 @@ namespace Lormevex.Tests
         public void EveryRoutineTheCoreCallsIsALogicScriptProcedure()
         {
             var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "009_LormevexCore")))
+            while (!Directory.Exists(Path.Combine(dir, "Lormevex.Core")))
                 dir = Path.GetDirectoryName(dir);
-            var code = string.Join("\n", Directory.GetFiles(Path.Combine(dir, "009_LormevexCore", "src"), "*.cs", SearchOption.AllDirectories)
+            var code = string.Join("\n", Directory.GetFiles(Path.Combine(dir, "Lormevex.Core", "src"), "*.cs", SearchOption.AllDirectories)
                 .Where(f => Path.GetFileName(f) != "Db.cs").Select(File.ReadAllText));
             var names = typeof(Db.Procedures).GetFields().Where(f => code.Contains("Procedures." + f.Name)).Select(f => (string)f.GetValue(null))
                 .Concat(Regex.Matches(code, @"""(meta_(add|delete|set|get|rename|restore)_\w+)""").Cast<Match>().Select(m => m.Groups[1].Value))
