@@ -50,18 +50,18 @@ namespace Lormevex.Core
                     // next read.
                     if (_productName == null)
                     {
-                        var productName = _domain.DbAccess.CreateParameter("result", OdbcType.NVarChar, string.Empty);
+                        var productNameParam = _domain.DbAccess.CreateParameter("result", OdbcType.NVarChar, string.Empty);
                         // An output NVarChar parameter needs an explicit size; a name longer than
                         // 64 characters would not fit in the buffer.
-                        productName.Size = 64;
-                        productName.Direction = ParameterDirection.Output;
+                        productNameParam.Size = 64;
+                        productNameParam.Direction = ParameterDirection.Output;
                         _domain.DbAccess.ExecuteNonQuery(cmd => {
                             // ODBC call escape syntax; the doubled braces yield literal braces in
                             // the formatted text, e.g. "{call <full name>(?)}".
                             cmd.CommandText = string.Format("{{call {0}(?)}}", _domain.GetObjectFullName("meta_get_dbms_name"));
-                            cmd.Parameters.Add(productName);
+                            cmd.Parameters.Add(productNameParam);
                         });
-                        _productName = (string)productName.Value;
+                        _productName = (string)productNameParam.Value;
                     }
                     return _productName;
                 }
@@ -77,14 +77,14 @@ namespace Lormevex.Core
             {
                 if (_productVersion == null)
                 {
-                    var productVersion = _domain.DbAccess.CreateParameter("result", OdbcType.NVarChar, string.Empty);
-                    productVersion.Size = 64;
-                    productVersion.Direction = ParameterDirection.Output;
+                    var productVersionParam = _domain.DbAccess.CreateParameter("result", OdbcType.NVarChar, string.Empty);
+                    productVersionParam.Size = 64;
+                    productVersionParam.Direction = ParameterDirection.Output;
                     _domain.DbAccess.ExecuteNonQuery(cmd => {
                         cmd.CommandText = string.Format("{{call {0}(?)}}", _domain.GetObjectFullName("meta_get_dbms_version"));
-                        cmd.Parameters.Add(productVersion);
+                        cmd.Parameters.Add(productVersionParam);
                     });
-                    _productVersion = (string)productVersion.Value;
+                    _productVersion = (string)productVersionParam.Value;
                 }
                 return _productVersion;
             }

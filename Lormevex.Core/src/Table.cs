@@ -558,8 +558,8 @@ namespace Lormevex.Core
             },
             result =>
             {
-                int? hasRecords = DbValue.GetInteger(result);
-                wasFound = hasRecords != 0;
+                int? count = DbValue.GetInteger(result);
+                wasFound = count != 0;
             });
 
             return wasFound;
@@ -1101,11 +1101,11 @@ namespace Lormevex.Core
                                               },
                                               result =>
                                               {
-                                                  int? hasRecords = DbValue.GetInteger(result);
+                                                  int? intResult = DbValue.GetInteger(result);
                                                   // The index counts as found only when the query
                                                   // returns the value 1; no row gives a null scalar
                                                   // and therefore null is returned.
-                                                  indexWasFound = hasRecords == 1 && hasRecords != null;
+                                                  indexWasFound = intResult == 1 && intResult != null;
                                               });
 
             if (indexWasFound)
@@ -1519,11 +1519,11 @@ namespace Lormevex.Core
                                                                                   "column_id");
                                                   cmd.Parameters.Add(Domain.DbAccess.CreateParameter("column_id", OdbcType.Binary, columnId.ToByteArray()));
                                               },
-                                              reader =>
+                                              result =>
                                               {
                                                   // A null table id falls back to Guid.Empty, so a
                                                   // Table is still created with that id.
-                                                  Guid tableId = DbValue.GetGuid(reader) ?? Guid.Empty;
+                                                  Guid tableId = DbValue.GetGuid(result) ?? Guid.Empty;
                                                   table = new Table(tableId, Domain);
                                               });
 

@@ -194,7 +194,7 @@ namespace Lormevex.Core
 			if (childUnit == null)
 				throw new ArgumentNullException("childUnit");
 
-			return CountLinks(Db.Tables.UnitParentList.Name, Db.Tables.UnitParentList.Col.UnitId, OdbcType.Binary, childUnit.GetRawId(), Db.Tables.UnitParentList.Col.ParentUnitId);
+			return LinkExists(Db.Tables.UnitParentList.Name, Db.Tables.UnitParentList.Col.UnitId, OdbcType.Binary, childUnit.GetRawId(), Db.Tables.UnitParentList.Col.ParentUnitId);
 		}
 
 		/// <summary>
@@ -228,7 +228,7 @@ namespace Lormevex.Core
 			if (user == null)
 				throw new ArgumentNullException("user");
 
-			return CountLinks(Db.Tables.UserUnitList.Name, Db.Tables.UserUnitList.Col.UserName, OdbcType.NVarChar, user.Name, Db.Tables.UserUnitList.Col.UnitId);
+			return LinkExists(Db.Tables.UserUnitList.Name, Db.Tables.UserUnitList.Col.UserName, OdbcType.NVarChar, user.Name, Db.Tables.UserUnitList.Col.UnitId);
 		}
 
 		private ICollection<Unit> ReadRelatedUnits(string resultColumn, string filterColumn)
@@ -256,7 +256,7 @@ namespace Lormevex.Core
 			return resultList;
 		}
 
-		private bool CountLinks(string tableName, string memberColumn, OdbcType memberType, object member, string unitColumn)
+		private bool LinkExists(string tableName, string memberColumn, OdbcType memberType, object member, string unitColumn)
 		{
 			var wasFound = false;
 

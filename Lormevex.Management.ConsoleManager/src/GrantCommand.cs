@@ -107,17 +107,17 @@ namespace Lormevex.Management.ConsoleManager
 
       if (context.ParameterValueIsNotEmpty(PrincipalNameParameter, PrincipalNameShortParameter))
       {
-        var prinicipalName = context.GetParameterValue(PrincipalNameParameter, PrincipalNameShortParameter);
+        var principalName = context.GetParameterValue(PrincipalNameParameter, PrincipalNameShortParameter);
 
-      	var prinicipal = currentDomain.GetPrincipal(prinicipalName);
+      	var principal = currentDomain.GetPrincipal(principalName);
 
-        if (prinicipal == null)
+        if (principal == null)
         {
-          Console.WriteLine(Messages.CannotFindPrincipalError, prinicipalName);
+          Console.WriteLine(Messages.CannotFindPrincipalError, principalName);
           return;
         }
 
-      	targetPrincipal = prinicipal;
+      	targetPrincipal = principal;
       }
 
       var dataActions = new List<DataAction>();

@@ -297,9 +297,9 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 
             // Captured so the confirmation text, the delete and the removal all act on the same
             // member.
-            EnumMemberVM oleMember = this.CurrentMember;
+            EnumMemberVM memberToDrop = this.CurrentMember;
 
-            if (MessageBox.Show(string.Format("Do you want to drop the enumeration member '{0}'?", oleMember.FullDisplayName),
+            if (MessageBox.Show(string.Format("Do you want to drop the enumeration member '{0}'?", memberToDrop.FullDisplayName),
                 "Confirm dropping the member", MessageBoxButton.YesNo, MessageBoxImage.Question, MessageBoxResult.No) != MessageBoxResult.Yes)
             {
                 return;
@@ -307,12 +307,12 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 
             ErrorHandler.TryExecuteDbAction(() =>
             {
-                oleMember.EnumMember.Delete();
+                memberToDrop.EnumMember.Delete();
             },
-            oleMember.EnumMember.Domain);
+            memberToDrop.EnumMember.Domain);
 
-            if (_members.Contains(oleMember))
-                _members.Remove(oleMember);
+            if (_members.Contains(memberToDrop))
+                _members.Remove(memberToDrop);
 
             // Moves to the lowest remaining Value, or to null if the list is now empty.
             this.CurrentMember = _members.FirstOrDefault();

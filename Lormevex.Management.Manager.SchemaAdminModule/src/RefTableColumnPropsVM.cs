@@ -158,7 +158,7 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
         /// This is attached only to the selected target, so edits to that target re-enable the save
         /// command and update the panel-wide flag.
         /// </summary>
-        private void HandleCurrentMemberHasChangesChanged(object sender, PropertyChangedEventArgs e)
+        private void HandleCurrentTargetHasChangesChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == "HasUnsavedChanges")
             {
@@ -213,9 +213,9 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
 
                 // The handler moves with the selection, so at most one target feeds
                 // HasUnsavedChanges.
-                if (_currentTarget != null) _currentTarget.PropertyChanged -= HandleCurrentMemberHasChangesChanged;
+                if (_currentTarget != null) _currentTarget.PropertyChanged -= HandleCurrentTargetHasChangesChanged;
                 _currentTarget = value;
-                if (_currentTarget != null) _currentTarget.PropertyChanged += HandleCurrentMemberHasChangesChanged;
+                if (_currentTarget != null) _currentTarget.PropertyChanged += HandleCurrentTargetHasChangesChanged;
 
                 RaisePropertyChanged("CurrentTarget");
             }

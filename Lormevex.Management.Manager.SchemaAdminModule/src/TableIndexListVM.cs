@@ -165,11 +165,11 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
             if (win.NewIndex == null) { return; }
 
             // Add the index to the UI
-            var newUI = new TableIndexVM(win.NewIndex);
+            var newIndexVM = new TableIndexVM(win.NewIndex);
             // The new index is appended at the end, not at its sorted position, until the next
             // refresh.
-            _indexes.Add(newUI);
-            CurrentIndex = newUI;
+            _indexes.Add(newIndexVM);
+            CurrentIndex = newIndexVM;
         }
     }
 

@@ -125,9 +125,9 @@ namespace Lormevex.Management.Manager.UserModule
             }
 
             // The split is naive: a semicolon inside a string literal also splits the statement.
-            string[] execProc = script.Trim().Split(';');
+            string[] statements = script.Trim().Split(';');
 
-            foreach (string statement in execProc)
+            foreach (string statement in statements)
             {
                 if (String.IsNullOrEmpty(statement.Trim()))
                 {

@@ -210,16 +210,16 @@ namespace Lormevex.Core.Dto
             reader.MoveToContent();
 
             // version check
-            string versionAttribiteValue = ReadStringAttribute(reader, "v", false);
+            string versionAttributeValue = ReadStringAttribute(reader, "v", false);
             // Only version 1 or an absent version is accepted. The check runs before any state
             // changes, so a rejected element leaves the dto untouched.
-            if (!string.IsNullOrEmpty(versionAttribiteValue) && versionAttribiteValue != "1")
+            if (!string.IsNullOrEmpty(versionAttributeValue) && versionAttributeValue != "1")
             {
                 throw new ArgumentException(
                     string.Format(
                         "The specified xml schema version is not supported (node = {0}, version = {1}).",
                         reader.Name,
-                        versionAttribiteValue));
+                        versionAttributeValue));
             }
 
             // Name is required. A missing display name becomes null.

@@ -114,16 +114,16 @@ namespace Lormevex.Core.Dto
             reader.MoveToContent();
 
             // version check
-            string versionAttribiteValue = ReadStringAttribute(reader, "v", false);
+            string versionAttributeValue = ReadStringAttribute(reader, "v", false);
             // A missing or empty version is read as version 1. Any other value stops the read
             // before a single property is assigned.
-            if (!string.IsNullOrEmpty(versionAttribiteValue) && versionAttribiteValue != "1")
+            if (!string.IsNullOrEmpty(versionAttributeValue) && versionAttributeValue != "1")
             {
                 throw new ArgumentException(
                     string.Format(
                         "The specified xml schema version is not supported (node = {0}, version = {1}).",
                         reader.Name,
-                        versionAttribiteValue));
+                        versionAttributeValue));
             }
 
             // The name is the only required attribute. The optional ones come back as null when
