@@ -64,18 +64,19 @@ namespace Lormevex.Core
                 if (buffer == null)
                     throw new DbOperationException();
 
+                const int GuidByteLength = 16;
                 var i = 0;
                 // The buffer is split into 16-byte chunks. Trailing bytes shorter than a chunk are
                 // ignored. For example, a 40-byte buffer yields 2 columns and leaves 8 bytes
                 // unused.
-                while (i + IndexedColumnMaxCount - 1 < buffer.Length)
+                while (i + GuidByteLength - 1 < buffer.Length)
                 {
-                    var columnIdBytes = new byte[IndexedColumnMaxCount];
+                    var columnIdBytes = new byte[GuidByteLength];
 
-                    for (var j = 0; j < IndexedColumnMaxCount; j++)
+                    for (var j = 0; j < GuidByteLength; j++)
                         columnIdBytes[j] = buffer[i + j];
 
-                    i += IndexedColumnMaxCount;
+                    i += GuidByteLength;
 
                     // Columns are returned in the stored order. Each id must resolve through the
                     // table.

@@ -992,7 +992,7 @@ namespace Lormevex.Core
                 throw new ArgumentException("There is no index columns specified.");
 
             // Sixteen columns is the upper bound enforced here before any call to the database.
-            if (indexedColumns.Length > 16)
+            if (indexedColumns.Length > Index.IndexedColumnMaxCount)
                 throw new ArgumentException("There are too many index columns.");
 
             // The column ids are sent as one binary value made by joining the 16-byte raw ids in

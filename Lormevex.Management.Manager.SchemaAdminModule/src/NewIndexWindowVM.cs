@@ -125,7 +125,7 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
             // action is refused even if run without CanExecute.
             _indexCurrentAvailableColumnCommand = new RelayCommand(
                 () => IndexCurrentAvailableColumn(),
-                () => CurrentAvailableColumn != null && _indexedColumns.Count < 16);
+                () => CurrentAvailableColumn != null && _indexedColumns.Count < Index.IndexedColumnMaxCount);
             // Each evaluation re-reads the table's indexes from the database. It is only
             // re-evaluated when RefreshCanExecute is called explicitly.
             _createIndexCommand = new RelayCommand(() => CreateIndex(), () => IndexedColumns.Count > 0 && TableHasDuplicateIndex() == false);
@@ -175,7 +175,7 @@ namespace Lormevex.Management.Manager.SchemaAdminModule
             var current = CurrentAvailableColumn;
             
             if (current == null) { return; }
-            if (_indexedColumns.Count >= 16) { return; } // Max limit reached
+            if (_indexedColumns.Count >= Index.IndexedColumnMaxCount) { return; } // Max limit reached
 
             var indexed = new IndexedTableColumnVM(current.Column);
             _indexedColumns.Add(indexed);

@@ -73,7 +73,7 @@ namespace Lormevex.Core.Dto
             string versionAttributeValue = ReadStringAttribute(reader, "v", false);
             // Only version 1 or an absent version is accepted. The check runs before any property
             // is assigned.
-            if (!string.IsNullOrEmpty(versionAttributeValue) && versionAttributeValue != "1")
+            if (!string.IsNullOrEmpty(versionAttributeValue) && versionAttributeValue != CurrentXmlSchemaVersion)
             {
                 throw new ArgumentException(
                     string.Format(

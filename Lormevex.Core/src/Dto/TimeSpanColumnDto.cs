@@ -74,7 +74,7 @@ namespace Lormevex.Core.Dto
 			var version = DataTransferObject.ReadStringAttribute(reader, "v");
 			// A missing or empty version is read as version 1; any value other than "1" is
 			// rejected, so a newer document fails here rather than loading partly.
-			if (string.IsNullOrEmpty(version) == false && version != "1")
+			if (string.IsNullOrEmpty(version) == false && version != CurrentXmlSchemaVersion)
 			{
 				throw new ArgumentException(string.Format("The specified xml schema version is not supported (node = {0}, version = {1}).", reader.Name, version));
 			}

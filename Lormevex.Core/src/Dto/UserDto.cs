@@ -117,7 +117,7 @@ namespace Lormevex.Core.Dto
             string versionAttributeValue = ReadStringAttribute(reader, "v", false);
             // A missing or empty version is read as version 1. Any other value stops the read
             // before a single property is assigned.
-            if (!string.IsNullOrEmpty(versionAttributeValue) && versionAttributeValue != "1")
+            if (!string.IsNullOrEmpty(versionAttributeValue) && versionAttributeValue != CurrentXmlSchemaVersion)
             {
                 throw new ArgumentException(
                     string.Format(
@@ -160,7 +160,7 @@ namespace Lormevex.Core.Dto
             writer.WriteStartElement(XmlTag);
 
             // version attribute
-            writer.WriteAttributeString("v", "1");
+            writer.WriteAttributeString("v", CurrentXmlSchemaVersion);
 
             // Null and empty strings are both left out, so they read back as null. An empty name
             // written this way then fails the required-name check on read.
