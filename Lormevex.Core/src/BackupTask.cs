@@ -533,9 +533,8 @@ namespace Lormevex.Core
 
             if (columnValue.Column is RefColumn)
             {
-                var guidValue = DbValue.GetGuid(columnValue);
                 // A null reference is written as the all-zero Guid in the "D" format.
-                return guidValue.GetValueOrDefault().ToString();
+                return DbValue.GetGuid(columnValue).GetValueOrDefault().ToString();
             }
 
             if (columnValue.Column is GuidColumn)

@@ -78,8 +78,7 @@ namespace Lormevex.Management.Manager.Common
                 if (Application.Current == null)
                     break;
 
-                var d = Application.Current.Dispatcher;
-                d.BeginInvoke(new Action(() =>
+                Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     var diff = DateTime.Now - _executionStartTime;
                     // Total hours are used so runs longer than a day still show, for example

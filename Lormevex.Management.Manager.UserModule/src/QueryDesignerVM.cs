@@ -365,8 +365,7 @@ namespace Lormevex.Management.Manager.UserModule
             {
                 // A plain ordinal comparison against the last text loaded or written. Editing and
                 // then undoing back to the saved text counts as unchanged again.
-                bool hasChanges = _script != _savedScript;
-                return hasChanges;
+                return _script != _savedScript;
             }
         }
 

@@ -72,9 +72,7 @@ namespace Lormevex.Management.Manager
             };
 
             // Nothing changes unless the dialog returns true.
-            var result = connectionWindow.ShowDialogWindow(MainWindow.Default);
-
-            if (result == true)
+            if (connectionWindow.ShowDialogWindow(MainWindow.Default))
             {
                 // updating the domain info in the domain list
                 IoC.Default.Get<IDomainListOptions>().UpdateDomain(DomainNode.Id,

@@ -320,7 +320,7 @@ namespace Lormevex.Management.Manager {
 
             // Check if we should remove the domain.
             if (MessageBox.Show(
-                    String.Format("Do you want to unregister the domain  '{0}'?", (string)domainNode.ConnectionAlias),
+                    String.Format("Do you want to unregister the domain  '{0}'?", domainNode.ConnectionAlias),
                     "Confirm unregistering the domain",
                     MessageBoxButton.YesNo,
                     MessageBoxImage.Question,
