@@ -263,9 +263,9 @@ namespace Lormevex.Core.Dto
         }
 
         /// <summary>
-        /// Copies asset allTypes state from this object to the specified business object.
+        /// Copies all state from this object to the specified business object.
         /// </summary>
-        /// <param name="column">universal object that state is being copied to</param>
+        /// <param name="column">column object that state is being copied to</param>
         public override void CopyTo(Column column)
         {
             if (column == null)
@@ -465,9 +465,9 @@ namespace Lormevex.Core.Dto
         }
 
         /// <summary>
-        /// Copies asset allTypes state from this object to the specified business object.
+        /// Copies all state from this object to the specified business object.
         /// </summary>
-        /// <param name="enumMember">volatile enum member object that state is being copied to</param>
+        /// <param name="enumMember">enum member object that state is being copied to</param>
         public void CopyTo(EnumMember enumMember)
         {
             if (enumMember == null)
@@ -756,9 +756,9 @@ namespace Lormevex.Core.Dto
         }
 
         /// <summary>
-        /// Copies asset allTypes state from this object to the specified business object.
+        /// Copies all state from this object to the specified business object.
         /// </summary>
-        /// <param name="column">universal object that state is being copied to</param>
+        /// <param name="column">column object that state is being copied to</param>
         public override void CopyTo(Column column)
         {
             if (column == null)
@@ -983,9 +983,9 @@ namespace Lormevex.Core.Dto
         }
 
         /// <summary>
-        /// Copies asset allTypes state from this object to the specified business object.
+        /// Copies all state from this object to the specified business object.
         /// </summary>
-        /// <param name="column">universal object that state is being copied to</param>
+        /// <param name="column">column object that state is being copied to</param>
         public override void CopyTo(Column column)
         {
             if (column == null)
@@ -1455,9 +1455,9 @@ namespace Lormevex.Core.Dto
         }
 
         /// <summary>
-        /// Copies asset allTypes state from this object to the specified business object.
+        /// Copies all state from this object to the specified business object.
         /// </summary>
-        /// <param name="table">universal table object that state is being copied to</param>
+        /// <param name="table">table object that state is being copied to</param>
         public void CopyTo(Table table)
         {
             // The exception's parameter name is the XML tag "table", not the argument name.
