@@ -118,7 +118,8 @@ namespace Lormevex.Management.Manager.Common
                 EnableSsl = true,
                 DeliveryMethod = System.Net.Mail.SmtpDeliveryMethod.Network,
                 UseDefaultCredentials = false,
-                Credentials = new System.Net.NetworkCredential(from.Address, "<SMTP_PASSWORD>")
+                // The mail password is not shipped with the program; it is read from this setting.
+                Credentials = new System.Net.NetworkCredential(from.Address, Environment.GetEnvironmentVariable("LORMEVEX_SMTP_PASSWORD"))
             };
             using (var message = new System.Net.Mail.MailMessage(from, to) { Subject = subj, Body = body })
             {
