@@ -176,12 +176,17 @@ namespace Lormevex.Core
             // A space in the name matches any whitespace run. The name is not escaped, so regex
             // characters in it act as pattern syntax. The match is not anchored, so "Pwd" could
             // also hit a key ending in "Pwd".
-            var match = Regex.Match(connectionString, string.Format(@"{0}\s*=\s*[^;]+\s*;?", parameterName.Replace(" ", @"\s+")), RegexOptions.IgnoreCase);
+            // A value in braces, as ODBC quotes one holding ';', is read whole.
+            var match = Regex.Match(connectionString, string.Format(@"{0}\s*=\s*(\{{(?:[^}}]|\}}\}})*\}}|[^;]+)\s*;?", parameterName.Replace(" ", @"\s+")), RegexOptions.IgnoreCase);
             if (match.Success)
             {
                 string[] tokens = match.Value.Split(new[] { '=' }, 2);
                 // "Uid = sa ;" gives "sa"; inner spaces survive the trim.
-                return tokens[1].Trim(';', ' ', '\t');
+                string value = tokens[1].Trim(';', ' ', '\t');
+                // "Pwd={a;b}}c}" gives "a;b}c": the braces go and a doubled '}' is made single.
+                return value.Length > 1 && value[0] == '{' && value[value.Length - 1] == '}'
+                    ? value.Substring(1, value.Length - 2).Replace("}}", "}")
+                    : value;
             }
             
             return null;
@@ -234,6 +239,17 @@ namespace Lormevex.Core
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Gives "key=value", quoting a value that holds ';' or another special character so that it
+        /// stays one value: ODBC rules wrap it in braces, the others in quotes.
+        /// </summary>
+        protected static string FormatKeyValuePair(string key, string value, bool useOdbcRules)
+        {
+            var pair = new System.Text.StringBuilder();
+            System.Data.Common.DbConnectionStringBuilder.AppendKeyValuePair(pair, key, value, useOdbcRules);
+            return pair.ToString();
         }
 
         /// <summary>

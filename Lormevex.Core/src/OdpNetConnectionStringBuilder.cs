@@ -186,10 +186,11 @@ namespace Lormevex.Core
                 // Build changes state here: a port of 0 becomes 1521 in the object itself.
                 PortNumber = 1521;
             }
-            // Connection values are inserted unescaped, the same as in the OracleClient builder.
+            // Host and service name are inserted verbatim; the user and password are quoted where
+            // they hold ';' or another special character.
             var repository = string.Format(
-                "Data Source=(DESCRIPTION = (ADDRESS = (PROTOCOL = TCP)(HOST = {0})(PORT = {1}))(CONNECT_DATA = (SERVER = DEDICATED) (SERVICE_NAME = {2})));User Id={3};Password={4};",
-                Host, PortNumber, DbName, UserName, UserPassword);
+                "Data Source=(DESCRIPTION = (ADDRESS = (PROTOCOL = TCP)(HOST = {0})(PORT = {1}))(CONNECT_DATA = (SERVER = DEDICATED) (SERVICE_NAME = {2})));{3};{4};",
+                Host, PortNumber, DbName, FormatKeyValuePair("User Id", UserName, false), FormatKeyValuePair("Password", UserPassword, false));
 
             // Each option is appended only when it is off its default, so a default builder gives
             // only the base string.

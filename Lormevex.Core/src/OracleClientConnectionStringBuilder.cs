@@ -101,11 +101,11 @@ namespace Lormevex.Core
                 PortNumber = 1521;
             }
 
-            // Host, service name, user and password are inserted verbatim with no escaping; a
-            // value containing ';' or ')' changes the string's structure.
+            // Host and service name are inserted verbatim; the user and password are quoted where
+            // they hold ';' or another special character.
             var repository = string.Format(
-                "Data Source=(DESCRIPTION = (ADDRESS = (PROTOCOL = TCP)(HOST = {0})(PORT = {1}))(CONNECT_DATA = (SERVER = DEDICATED) (SERVICE_NAME = {2})));User Id={3};Password={4};",
-                Host, PortNumber, DbName, UserName, UserPassword);
+                "Data Source=(DESCRIPTION = (ADDRESS = (PROTOCOL = TCP)(HOST = {0})(PORT = {1}))(CONNECT_DATA = (SERVER = DEDICATED) (SERVICE_NAME = {2})));{3};{4};",
+                Host, PortNumber, DbName, FormatKeyValuePair("User Id", UserName, false), FormatKeyValuePair("Password", UserPassword, false));
 
             // Options are appended only when they differ from the defaults, which keeps the string
             // short; a parse of the result restores the same values.

@@ -37,7 +37,8 @@ namespace Lormevex.Core
             }
 
             // Form is Driver={drv};dbq=host:port/db;Uid=u;Pwd=p; e.g. dbq=db1:1521/XE.
-            var connectionString = string.Format("Driver={{{0}}};dbq={1}:{2}/{3};Uid={4};Pwd={5};", Driver, Host, PortNumber, DbName, UserName, UserPassword);
+            var connectionString = string.Format("Driver={{{0}}};dbq={1}:{2}/{3};{4};{5};", Driver, Host, PortNumber, DbName,
+                FormatKeyValuePair("Uid", UserName, true), FormatKeyValuePair("Pwd", UserPassword, true));
 
             return connectionString;
         }

@@ -31,10 +31,10 @@ namespace Lormevex.Core
         {
             // Port is added as ",port" after the host; with no DbName the slot stays empty, giving
             // ";;".
-            var connectionString = string.Format("Driver={{{0}}};Server={1};{2};Uid={3};Pwd={4};",
+            var connectionString = string.Format("Driver={{{0}}};Server={1};{2};{3};{4};",
                 Driver, Host + (0 != PortNumber ? "," + PortNumber : string.Empty), 
                 !string.IsNullOrEmpty(DbName) ? "Database=" + DbName : string.Empty,
-                UserName, UserPassword);
+                FormatKeyValuePair("Uid", UserName, true), FormatKeyValuePair("Pwd", UserPassword, true));
 
             return connectionString;
         }

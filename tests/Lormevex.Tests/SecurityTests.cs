@@ -56,6 +56,8 @@ namespace Lormevex.Tests
             const string stored = "Driver={PostgreSQL Unicode(x64)};Server=localhost;Database=db;Uid=u;Pwd=p@ss!;";
             var config = new DomainConfiguration { DbProviderName = "MSSQLSERVER", DbConnectionString = stored };
             Assert.Equal(stored, config.GetConnectionStringBuilder().Build());
+            config.DbConnectionString = stored.Replace("p@ss!", "{p;w}}}");
+            Assert.Equal(config.DbConnectionString, config.GetConnectionStringBuilder().Build());
         }
 
         [Fact]
@@ -80,9 +82,10 @@ namespace Lormevex.Tests
         public void AddUserJob()
         {
             var output = Run("adduser -name au1 -password pw1 -displayname \"Ann Lee\"", "adduser -name au2 -password pw2 -canchangeschema true",
-                "adduser -name au3", "logout", _db.Login("au1", "pw1"));
+                "adduser -name au3", "adduser -name au4 -password \"p;w\"", "logout", _db.Login("au1", "pw1"), "logout", _db.Login("au4", "\"p;w\""));
             Assert.Contains("Not all parameters are specified: -name and -password are required.", output);
             Assert.Contains(Prompt("au1"), output);
+            Assert.Contains(Prompt("au4"), output);
             var au2 = _db.Connect().GetUser("au2");
             Assert.True(au2.CanChangeSchema);
             Assert.False(au2.CanChangeSecurity);
