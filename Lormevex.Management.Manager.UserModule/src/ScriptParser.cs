@@ -148,11 +148,10 @@ namespace Lormevex.Management.Manager.UserModule
             int ind;
             do
             {
-                // Splits at every occurrence of "select", working from the end, case-insensitive
-                // and without word boundaries, so a column named "selection" or a subquery select
-                // also starts a new part. For example, "insert x select 1 select 2" becomes
-                // "insert x", "select 1", "select 2".
-                ind = script.LastIndexOf(SelectStatement, StringComparison.OrdinalIgnoreCase);
+                // Splits a run of selects at each select that starts a statement, working from the
+                // end. For example, "select 1 select 2" becomes "select 1", "select 2", while
+                // "insert x select 1" stays whole.
+                ind = LastIndexOfSelectStatement(script);
                 string current;
                 // Index 0 is not split, which stops the loop once the remaining text starts with
                 // select.
@@ -173,6 +172,29 @@ namespace Lormevex.Management.Manager.UserModule
             while (ind > 0);
 
             return splitted;
+        }
+
+        /// <summary>
+        /// Finds the last whole word "select" that starts a statement of its own in a script that
+        /// starts with select: one outside parentheses and not after a set operator such as union,
+        /// so a subquery or a column named "selection" is not cut. Gives -1 when there is none.
+        /// </summary>
+        private static int LastIndexOfSelectStatement(string script)
+        {
+            if (!Regex.IsMatch(script, @"^\s*" + SelectStatement + @"\b", RegexOptions.IgnoreCase))
+            {
+                return -1;
+            }
+            for (Match match = Regex.Match(script, @"\b" + SelectStatement + @"\b", RegexOptions.IgnoreCase | RegexOptions.RightToLeft); match.Success; match = match.NextMatch())
+            {
+                string before = script.Substring(0, match.Index);
+                if (before.Split('(').Length == before.Split(')').Length
+                    && !Regex.IsMatch(before, @"\b(union|all|distinct|intersect|except|minus)\s*$", RegexOptions.IgnoreCase))
+                {
+                    return match.Index;
+                }
+            }
+            return -1;
         }
 
         #endregion
