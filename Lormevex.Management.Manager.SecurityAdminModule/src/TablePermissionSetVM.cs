@@ -27,17 +27,15 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
 
             _table = table;
             _principal = principal;
-            // If loading fails, the four permission fields stay null and every permission property
-            // and Available list will throw on access.
             PopulatePermissions();
         }
 
         private void PopulatePermissions()
         {
             // Errors are handled inside TryExecuteDbAction, and a null result means the read
-            // failed, so nothing is filled in.
-            var permissions = ErrorHandler.TryExecuteDbAction<IList<TablePermission>>(() => _table.GetPrincipalPermissions(_principal).ToList(), _table.Domain);
-            if (permissions == null) return;
+            // failed, so every action is shown as not granted.
+            var permissions = ErrorHandler.TryExecuteDbAction<IList<TablePermission>>(() => _table.GetPrincipalPermissions(_principal).ToList(), _table.Domain)
+                              ?? new List<TablePermission>();
 
             // Only the first permission found per action is shown; the setters revoke every
             // permission of that action, so duplicates are cleared on the next change.
