@@ -3,7 +3,9 @@ using System.IO;
 using System.IO.Packaging;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Xml;
 using Lormevex.Core;
+using Lormevex.Core.Dto;
 using Xunit;
 
 namespace Lormevex.Tests
@@ -145,6 +147,19 @@ namespace Lormevex.Tests
             var output = Run(_db, "restore -file " + file);
             Assert.Contains(message, output);
             Assert.Equal(2, output.Split(new[] { Done }, StringSplitOptions.None).Length);
+        }
+
+        [Fact]
+        public void RowTimestampKeepsItsKind()
+        {
+            var row = new TableRowDataDto { CreatedOn = new DateTime(2021, 2, 3, 4, 5, 6, 789, DateTimeKind.Utc) };
+            var text = new StringWriter();
+            using (var writer = XmlWriter.Create(text))
+                row.WriteXml(writer);
+            var read = new TableRowDataDto();
+            read.ReadXml(XmlReader.Create(new StringReader(text.ToString())));
+            Assert.Equal(DateTimeKind.Utc, read.CreatedOn.Value.Kind);
+            Assert.Equal(row.CreatedOn, read.CreatedOn);
         }
 
         [Fact]

@@ -75,7 +75,8 @@ namespace Lormevex.Core.Dto
         public static DateTime? ReadDateTimeAttribute(XmlReader reader, string attributeName, bool isRequired = false)
         {
             var value = ReadStringAttribute(reader, attributeName, isRequired);
-            return value == null ? (DateTime?)null : DateTime.Parse(value, CultureInfo.InvariantCulture);
+            // RoundtripKind keeps the kind that a round-trip ("o") value was written with.
+            return value == null ? (DateTime?)null : DateTime.Parse(value, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
         }
 
         public static Guid? ReadGuidAttribute(XmlReader reader, string attributeName, bool isRequired = false)
