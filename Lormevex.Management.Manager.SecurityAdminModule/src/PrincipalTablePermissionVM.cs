@@ -13,11 +13,25 @@ namespace Lormevex.Management.Manager.SecurityAdminModule
     {
         public DataAction DataAction { get; private set; }
 
+        private AccessLevel? _accessLevel;
+
         /// <summary>
         /// Settable so the owning set can update the shown level in place after a grant or revoke,
-        /// instead of swapping in a new instance the bindings would have to pick up.
+        /// instead of swapping in a new instance the bindings would have to pick up; the icon and
+        /// labels that derive from it are raised as changed too.
         /// </summary>
-        public AccessLevel? AccessLevel { get; set; }
+        public AccessLevel? AccessLevel
+        {
+            get { return _accessLevel; }
+            set
+            {
+                _accessLevel = value;
+                RaisePropertyChanged("AccessLevel");
+                RaisePropertyChanged("IconPath");
+                RaisePropertyChanged("DisplayName");
+                RaisePropertyChanged("ShortDisplayName");
+            }
+        }
 
         public PrincipalTablePermissionVM(DataAction dataAction, AccessLevel? accessLevel)
         {
