@@ -166,8 +166,8 @@ namespace Lormevex.Core
         /// <para>Use for example cmd => { cmd.CommandText = "SELECT ..."; }.</para>
         /// </param>
         /// <param name="handleResult">
-        /// The action to handle the result.
-        /// <para>Use for example r => { while (r.Read()) { values.Add(r.GetString(3)) } }.</para>
+        /// The action to handle the result; it runs once for each row, with the reader on that row.
+        /// <para>Use for example r => { values.Add(r.GetString(3)); }.</para>
         /// </param>
         /// <exception cref="System.ArgumentNullException">You need to specify the method to configure the corresponding db command.</exception>
         public void ExecuteReader(Action<DbCommand> configureDbCommand, Action<DbDataReader> handleResult)
